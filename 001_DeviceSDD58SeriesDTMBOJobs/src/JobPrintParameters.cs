@@ -280,8 +280,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 						if (!string.IsNullOrEmpty(variableDefinition.LowerLimit) && !string.IsNullOrEmpty(variableDefinition.UpperLimit)) {
 							var lowerRange = new RangeType();
 							var upperRange = new RangeType();
-							// Both limits are given the same NumberData instance.
-							lowerRange.NumberData = upperRange.NumberData = new NumberData();
+							lowerRange.NumberData = new NumberData();
+							upperRange.NumberData = new NumberData();
 
 							var lowerLimitResult = readResponse.Where(R => R.Name.Equals(variableDefinition.LowerLimit)).FirstOrDefault();
 							var upperLimitResult = readResponse.Where(R => R.Name.Equals(variableDefinition.UpperLimit)).FirstOrDefault();
