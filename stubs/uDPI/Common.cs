@@ -17,7 +17,7 @@ namespace uDPI.Common
         public string Description { get; set; }
         public string DataType { get; set; }
         public string DisplayFormat { get; set; }
-        public bool DynamicPrecision { get; set; }
+        public string DynamicPrecision { get; set; }
         public string Formatter { get; set; }
         public string Enum { get; set; }
         public string IncludeIf { get; set; }
@@ -29,6 +29,8 @@ namespace uDPI.Common
         public string Source { get; set; } = "Device";
         public string StorageType { get; set; }
         public bool IsSort { get; set; }
+        /// <summary>Class of the data item that binds the variable (IClientDevice.CreateBindableDataItem).</summary>
+        public string Class { get; set; } = "DataItem";
     }
 
     public class EnumVariableDefinition : VariableDefinition { }

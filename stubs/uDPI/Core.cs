@@ -1,10 +1,13 @@
-// Stand-in for the maker's framework: uDPI.Core (the device package on disk).
+// Stand-in for the maker's framework: uDPI.Core (the device package on disk, the base of view models and data items).
 // A package is a folder: every *.xml in it but Strings*.xml holds definitions under its root element.
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using uDPI.Configuration;
+using uDPI.Log;
 
 namespace uDPI.Core
 {
@@ -35,5 +38,31 @@ namespace uDPI.Core
             var path = Path.Combine(Folder, fileName ?? string.Empty);
             return File.Exists(path) ? File.OpenRead(path) : null;
         }
+    }
+
+    /// <summary>Holds an object of the frame's container; nothing is asked of it.</summary>
+    public interface IDPIContainer { }
+
+    /// <summary>Base of view models and data items: a logger, property change notification and Dispose.</summary>
+    public class DPIBase : INotifyPropertyChanged, IDisposable
+    {
+        protected ILogger _Log;
+
+        public DPIBase(ILogger logger) { _Log = logger; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing) { }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using uDPI.Common;
+using uDPI.DataTypes.DataValues;
 
 namespace uDPI.DataTypes
 {
@@ -29,6 +30,25 @@ namespace uDPI.DataTypes
         public object Value { get; set; }
         public IOStatus Status { get; set; }
         public object GetValue() { return Value; }
+        public bool IsStatusBad() { return Status == IOStatus.IO_QUALITY_BAD; }
+    }
+
+    [Serializable]
+    public class WriteSpecifier
+    {
+        public WriteSpecifier() { }
+        public WriteSpecifier(string name, DataValue value) { Name = name; Value = value; }
+        public string Name { get; set; }
+        public DataValue Value { get; set; }
+    }
+
+    [Serializable]
+    public class WriteResult
+    {
+        public WriteResult() { }
+        public WriteResult(string name, IOStatus status) { Name = name; Status = status; }
+        public string Name { get; set; }
+        public IOStatus Status { get; set; }
         public bool IsStatusBad() { return Status == IOStatus.IO_QUALITY_BAD; }
     }
 
