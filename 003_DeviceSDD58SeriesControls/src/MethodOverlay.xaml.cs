@@ -12,8 +12,6 @@ using uDPI.UI;
 
 namespace DeviceSDD58Series.Controls
 {
-    public delegate void CloseMethodOverlayEventHandler(object sender);
-
     /// <summary>
     /// Interaction logic for MethodOverlay.xaml
     /// </summary>
