@@ -117,26 +117,20 @@ namespace DeviceSDD58Series.Controls
             }
 
             _Building = true;
-            try
+            foreach (IConfigurationElement element in widgetSet.Children)
             {
-                foreach (IConfigurationElement element in widgetSet.Children)
+                WidgetDefinition definition = element as WidgetDefinition ?? Device.UIConfiguration.GetWidgetDefinition(element.Name);
+                IWidget widget = definition == null ? null : Device.ControlFactory.CreateWidget(Device, definition, Mode);
+                if (widget == null)
                 {
-                    WidgetDefinition definition = element as WidgetDefinition ?? Device.UIConfiguration.GetWidgetDefinition(element.Name);
-                    IWidget widget = definition == null ? null : Device.ControlFactory.CreateWidget(Device, definition, Mode);
-                    if (widget == null)
-                    {
-                        Logger.Error(string.Format("TabControlWidget::BuildWidget: Failed to create the widget {0} of {1}", element.Name, menuName), LogType.FILE);
-                        continue;
-                    }
-                    AddTab(definition, widget);
+                    Logger.Error(string.Format("TabControlWidget::BuildWidget: Failed to create the widget {0} of {1}", element.Name, menuName), LogType.FILE);
+                    continue;
                 }
-                if (Items.Count > 0 && SelectedIndex < 0)
-                    SelectedIndex = 0;
+                AddTab(definition, widget);
             }
-            finally
-            {
-                _Building = false;
-            }
+            if (Items.Count > 0 && SelectedIndex < 0)
+                SelectedIndex = 0;
+            _Building = false;
             ActivateWidget(ActiveWidget);
         }
 
