@@ -54,6 +54,25 @@ namespace uDPI.Device
             return operation;
         }
 
+        /// <summary>
+        /// Writes the items: online to the device, offline into the package's variable values. A name
+        /// that neither holds is refused with a bad status.
+        /// </summary>
+        public DpiList<WriteResult> Write(OperationContext context, DpiList<WriteSpecifier> items)
+        {
+            return new DpiList<WriteResult>(items.Select(i => new WriteResult(i.Name, WriteItem(context.OperationMode, i.Name, i.Value?.ToString())
+                ? IOStatus.IO_QUALITY_GOOD_DATA : IOStatus.IO_QUALITY_BAD)));
+        }
+
+        private bool WriteItem(OperationMode mode, string name, string value)
+        {
+            if (mode != OperationMode.Offline) return _Device.Write(name, value);
+            var definition = FDADeviceConfiguration.GetVariableDefinition(name);
+            if (definition == null) return false;
+            definition.Value = value;
+            return true;
+        }
+
         private ReadResult ReadItem(OperationMode mode, string name)
         {
             string value = null;
