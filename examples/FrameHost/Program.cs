@@ -5,12 +5,15 @@ namespace FrameHost {
 	/// The frame's part: creates the DTM for the device type and calls it.
 	/// </summary>
 	static class Program {
+		[STAThread]
 		static int Main(string[] args) {
 			switch (args.Length > 0 ? args[0] : string.Empty) {
 				case "print":
 					return Print(args);
+				case "ui":
+					return Ui(args);
 				default:
-					Console.Error.WriteLine("usage: FrameHost print <functionId> [ac|dc] [online|offline]");
+					Console.Error.WriteLine("usage: FrameHost print <functionId> [ac|dc] [online|offline] | ui <function> [ac|dc]");
 					return 2;
 			}
 		}
@@ -46,6 +49,19 @@ namespace FrameHost {
 				}
 			}
 			return 0;
+		}
+
+		/// <summary>
+		/// ui &lt;function&gt; [ac|dc]: opens the DTM's user interface for the function in a window, as the
+		/// frame does. It needs WPF, so it runs on Windows only.
+		/// </summary>
+		static int Ui(string[] args) {
+			if (args.Length < 2) {
+				Console.Error.WriteLine("usage: FrameHost ui <function> [ac|dc]");
+				return 2;
+			}
+			var dtm = new DeviceSDD58SeriesDtm(args.Length > 2 && args[2] == "dc" ? DeviceSDD58SeriesDtm.DcDevice : DeviceSDD58SeriesDtm.AcDevice);
+			return FrameForm.Run(dtm, args[1]);
 		}
 	}
 }
