@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Stubs.Device;
 using uDPI.Common;
 using uDPI.Configuration;
@@ -10,6 +11,7 @@ using uDPI.Core;
 using uDPI.DataTypes;
 using uDPI.Delegates;
 using uDPI.Localization;
+using uDPI.Util;
 using uDTM.Common.JobManager;
 
 namespace uDPI.Device
@@ -83,8 +85,9 @@ namespace uDPI.Device
     }
 
     /// <summary>
-    /// Include-ifs of the form "Name==Value": SubscribeAll reads every name that the package's
-    /// include-ifs test, in the given mode; an include-if holds when the value read equals its value.
+    /// Include-ifs ("Name==Value", "Name!=Value", joined by &amp;&amp; and ||): SubscribeAll reads every
+    /// name that the package's include-ifs test, in the given mode, and include-ifs are evaluated
+    /// against the values read.
     /// </summary>
     public class FeatureManager : IFeatureManager
     {
@@ -98,7 +101,7 @@ namespace uDPI.Device
 
         public void SubscribeAll(OperationMode mode)
         {
-            var names = IncludeIfs(_Package.Definitions).Select(i => Split(i)[0]).Distinct().Select(n => new ReadSpecifier(n));
+            var names = IncludeIfs(_Package.Definitions).SelectMany(Names).Distinct().Select(n => new ReadSpecifier(n));
             _Device.Read(new OperationContext { OperationMode = mode }, new DpiList<ReadSpecifier>(names), results => {
                 lock (_Values) { foreach (var result in results) _Values[result.Name] = result.GetValue()?.ToString(); }
             }, null, null).AsyncWaitHandle.WaitOne();
@@ -107,14 +110,15 @@ namespace uDPI.Device
 
         public bool IsMatch(string includeIf)
         {
-            var parts = Split(includeIf);
-            string value;
-            lock (_Values) { return parts.Length == 2 && _Values.TryGetValue(parts[0], out value) && value == parts[1]; }
+            lock (_Values) {
+                return DPIUtility.IsFeatureSetMatch(includeIf, name => { string value; return _Values.TryGetValue(name, out value) ? value : null; });
+            }
         }
 
-        private static string[] Split(string includeIf)
+        /// <summary>The names that an include-if tests.</summary>
+        private static IEnumerable<string> Names(string includeIf)
         {
-            return includeIf.Split(new[] { "==" }, 2, StringSplitOptions.None).Select(p => p.Trim()).ToArray();
+            return Regex.Split(includeIf, @"&&|\|\|").Select(term => Regex.Split(term, "==|!=")[0].Trim());
         }
 
         private static IEnumerable<string> IncludeIfs(IEnumerable<IConfigurationElement> elements)
