@@ -58,8 +58,9 @@ namespace uDPI.UI
         }
 
         /// <summary>
-        /// Creates a widget (its class takes the controller in its constructor), then its mediator
-        /// (constructor (name, controller, logger), public or not). The device lists the controller.
+        /// Creates a widget (its class takes the controller in its constructor and builds the
+        /// widget's controls), then each mediator that the definition names (';'-separated; class
+        /// constructor (name, controller, logger), public or not). The device lists the controller.
         /// </summary>
         public IWidget CreateWidget(IClientDevice device, WidgetDefinition definition, OperationMode mode)
         {
@@ -73,25 +74,31 @@ namespace uDPI.UI
             var controller = new WidgetController(device ?? _Device, definition, mode, _Log);
             var widget = (IWidget)Activator.CreateInstance(type, controller);
             controller.Widget = widget;
-            if (!string.IsNullOrEmpty(definition.Mediator)) {
-                var mediatorType = FindType(definition.Mediator, typeof(IWidgetMediator));
-                if (mediatorType == null) _Log?.Error("ControlFactory::CreateWidget: no mediator class " + definition.Mediator + " for " + definition.Name);
-                else controller.Mediator = (IWidgetMediator)Activator.CreateInstance(mediatorType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+            foreach (var mediator in (definition.Mediator ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(m => m.Trim())) {
+                var mediatorType = FindType(mediator, typeof(IWidgetMediator));
+                if (mediatorType == null) _Log?.Error("ControlFactory::CreateWidget: no mediator class " + mediator + " for " + definition.Name);
+                else Activator.CreateInstance(mediatorType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                     null, new object[] { definition.Name, controller, _Log }, null);
             }
             controller.Device.WidgetCollection.Add(controller);
             return widget;
         }
 
-        /// <summary>Creates the data item of a variable: its class (VariableDefinition.Class) takes (definition, device, strings, logger, mode).</summary>
+        /// <summary>
+        /// Creates the data item of a variable: its class (VariableDefinition.Class) takes (definition,
+        /// device, strings, logger, mode). Null when the class is not found or cannot load here.
+        /// </summary>
         public IDataItem CreateDataItem(VariableDefinition definition, OperationMode mode)
         {
-            var type = FindType(definition?.Class, typeof(IDataItem));
-            if (type == null) {
+            try {
+                var type = FindType(definition?.Class, typeof(IDataItem));
+                if (type != null) return (IDataItem)Activator.CreateInstance(type, definition, _Device, _Device.ResourceProvider, _Log, mode);
                 _Log?.Error("ControlFactory::CreateDataItem: no data item class " + definition?.Class + " for " + definition?.Name);
-                return null;
             }
-            return (IDataItem)Activator.CreateInstance(type, definition, _Device, _Device.ResourceProvider, _Log, mode);
+            catch (TypeLoadException e) {
+                _Log?.Error("ControlFactory::CreateDataItem: data item class " + definition.Class + " does not load: " + e.Message);
+            }
+            return null;
         }
     }
 }

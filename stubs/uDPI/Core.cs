@@ -1,10 +1,13 @@
 // Stand-in for the maker's framework: uDPI.Core (the device package on disk, the base of view models and data items).
 // A package is a folder: every *.xml in it but Strings*.xml holds definitions under its root element.
+// A root element's Assemblies attribute names the assemblies (';'-separated) that hold the classes its
+// definitions name; they are loaded before the definitions are read.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using uDPI.Configuration;
 using uDPI.Log;
@@ -22,7 +25,17 @@ namespace uDPI.Core
         {
             Folder = folder;
             Definitions = Directory.GetFiles(folder, "*.xml").Where(f => !Path.GetFileName(f).StartsWith("Strings"))
-                .SelectMany(f => XDocument.Load(f).Root.Elements()).Select(x => ConfigurationLoader.Load(x)).ToList();
+                .Select(f => XDocument.Load(f).Root).SelectMany(LoadAssemblies).Select(x => ConfigurationLoader.Load(x)).ToList();
+        }
+
+        /// <summary>Loads the assemblies a file's root names (an absent one is skipped) and gives its definitions.</summary>
+        private static IEnumerable<XElement> LoadAssemblies(XElement root)
+        {
+            foreach (var name in ((string)root.Attribute("Assemblies") ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)) {
+                try { Assembly.Load(name.Trim()); }
+                catch (FileNotFoundException) { }
+            }
+            return root.Elements();
         }
 
         public string Folder { get; }

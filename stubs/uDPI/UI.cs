@@ -53,6 +53,7 @@ namespace uDPI.UI
         IClientDevice Device { get; }
         WidgetDefinition Definition { get; }
         OperationMode Mode { get; }
+        /// <summary>The widget's first mediator.</summary>
         IWidgetMediator Mediator { get; }
         IEnumerable<IDataItem> BindableItemCollection { get; }
         void Activate();
@@ -79,11 +80,13 @@ namespace uDPI.UI.Mediators
         protected ILogger _Log;
         protected IWidgetController _WidgetController;
 
+        /// <summary>Joins the mediator to its widget's controller, so that a derived constructor may already activate the widget.</summary>
         public WidgetMediatorBase(string name, IWidgetController widgetController, ILogger logger)
         {
             Name = name;
             _WidgetController = widgetController;
             _Log = logger;
+            (widgetController as WidgetController)?.AddMediator(this);
         }
 
         public string Name { get; }

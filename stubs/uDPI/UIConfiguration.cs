@@ -49,8 +49,8 @@ namespace uDPI.UI
 {
     /// <summary>
     /// A widget: its child control definitions are its controls. Class names the widget class
-    /// (default: TypeOf); Mediator names the mediator class, assembly-qualified when its assembly
-    /// may not be loaded yet.
+    /// (default: TypeOf); Mediator names its mediator classes (';'-separated), each
+    /// assembly-qualified when its assembly may not be loaded yet.
     /// </summary>
     public class WidgetDefinition : ConfigurationElement
     {

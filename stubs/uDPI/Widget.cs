@@ -14,21 +14,25 @@ using uDPI.UI.Mediators;
 namespace uDPI.UI
 {
     /// <summary>
-    /// A widget whose view is the control built from the first control definition of its
-    /// definition. It is no WPF element: a host shows its View (for example through a data
-    /// template for this type).
+    /// A widget: its controls are built from the control definitions among its definition's
+    /// children, in order. It is no WPF element: a host shows its Controls (for example through a
+    /// data template for this type).
     /// </summary>
     public class Widget : IWidget, IDisposable
     {
+        private readonly List<IControl> _Controls = new List<IControl>();
+
         public Widget(IWidgetController controller)
         {
             Controller = controller;
-            var root = controller.Definition.Children.OfType<ControlDefinition>().FirstOrDefault();
-            if (root != null) View = controller.Device.ControlFactory.CreateControl(controller, root);
+            foreach (var definition in controller.Definition.Children.OfType<ControlDefinition>()) {
+                var control = controller.Device.ControlFactory.CreateControl(controller, definition);
+                if (control != null) _Controls.Add(control);
+            }
         }
 
         public IWidgetController Controller { get; private set; }
-        public IControl View { get; private set; }
+        public IReadOnlyList<IControl> Controls { get { return _Controls; } }
         public string WidgetName { get { return Controller?.Definition.Name; } }
         public OperationMode Mode { get { return Controller.Mode; } }
         public UIWidgetCollection Widgets { get; } = new UIWidgetCollection();
@@ -38,15 +42,15 @@ namespace uDPI.UI
 
         public void SetEnableState(bool enabled)
         {
-            if (View != null) View.Enabled = enabled;
+            foreach (var control in _Controls) control.Enabled = enabled;
         }
 
         public override string ToString() { return WidgetName; }
 
         public void Dispose()
         {
-            View?.Dispose();
-            View = null;
+            foreach (var control in _Controls) control.Dispose();
+            _Controls.Clear();
             (Controller as IDisposable)?.Dispose();
             Controller = null;
         }
@@ -54,13 +58,15 @@ namespace uDPI.UI
 
     /// <summary>
     /// The logic behind a widget, made by ControlFactory.CreateWidget: controls by name, the data
-    /// items bound in the widget, reads and writes through the device, and the mediator, told
-    /// when the widget is activated and after the widget's own items are read.
+    /// items that its controls bind, reads and writes through the device, and the mediators (they
+    /// join it when they are made), told when the widget is activated and after the widget's own
+    /// items are read.
     /// </summary>
     public class WidgetController : IWidgetController, IDisposable
     {
         private readonly Dictionary<string, IControl> _Controls = new Dictionary<string, IControl>();
         private readonly DataItemCollection _Items = new DataItemCollection();
+        private readonly List<IWidgetMediator> _Mediators = new List<IWidgetMediator>();
         private readonly ILogger _Log;
 
         public WidgetController(IClientDevice device, WidgetDefinition definition, OperationMode mode, ILogger logger)
@@ -75,7 +81,7 @@ namespace uDPI.UI
         public IClientDevice Device { get; private set; }
         public WidgetDefinition Definition { get; }
         public OperationMode Mode { get; }
-        public IWidgetMediator Mediator { get; internal set; }
+        public IWidgetMediator Mediator { get { return _Mediators.FirstOrDefault(); } }
         public IEnumerable<IDataItem> BindableItemCollection { get { return _Items; } }
 
         internal void AddControl(string name, IControl control)
@@ -83,15 +89,20 @@ namespace uDPI.UI
             if (!string.IsNullOrEmpty(name)) _Controls[name] = control;
         }
 
+        internal void AddItem(IDataItem item) { _Items.Add(item); }
+
+        internal void AddMediator(IWidgetMediator mediator) { _Mediators.Add(mediator); }
+
         public IControl GetControl(string name)
         {
             IControl control;
             return name != null && _Controls.TryGetValue(name, out control) ? control : null;
         }
 
+        /// <summary>Tells the mediators that the widget is shown, then reads the widget's items.</summary>
         public void Activate()
         {
-            Mediator?.OnWidgetActivate();
+            foreach (var mediator in _Mediators.ToList()) mediator.OnWidgetActivate();
             RefreshWidgetItems();
         }
 
@@ -100,14 +111,14 @@ namespace uDPI.UI
             Device.Read(context, items, callback, null, null);
         }
 
-        /// <summary>Reads the widget's items, hands them their values, then raises the mediator's post-read action.</summary>
+        /// <summary>Reads the widget's items, hands them their values, then raises the mediators' post-read action.</summary>
         public void RefreshWidgetItems()
         {
             var context = new OperationContext { OperationMode = Mode };
             Device.Read(context, DataItemCommands.GetItemsToRead(_Items), results => {
                 if (results == null) return;
                 DataItemCommands.SetDeviceValues(_Items, results);
-                Mediator?.OnPostReadAction(this, new ReadResultItemsEventArgs(results));
+                foreach (var mediator in _Mediators.ToList()) mediator.OnPostReadAction(this, new ReadResultItemsEventArgs(results));
             }, null, null);
         }
 
@@ -139,7 +150,7 @@ namespace uDPI.UI
         public void Dispose()
         {
             Device?.WidgetCollection.Remove(this);
-            Mediator = null;
+            _Mediators.Clear();
             _Items.Dispose();
             _Controls.Clear();
             Device = null;
