@@ -18,7 +18,6 @@ namespace DeviceSDD58Series.Controls
         private IClientDevice _Device = null;
         private ILogger _Logger = null;
         private PopupViewModel _ViewModel = null;
-        private TabControlWidget _SelectedLauncher = null;
 
         public event CloseOverlayEventHandler CloseOverlayClicked
         {
@@ -31,7 +30,7 @@ namespace DeviceSDD58Series.Controls
         /// </summary>
         public TabControlWidget SelectedLauncher
         {
-            get { return this._SelectedLauncher; }
+            get { return this._ViewModel.Content as TabControlWidget; }
         }
 
         public Overlay(IClientDevice device, ILogger log)
@@ -47,17 +46,13 @@ namespace DeviceSDD58Series.Controls
         }
 
         /// <summary>
-        /// Builds and shows the widgets of the widget set named popupName. Only the exact text
-        /// "Online" runs them online.
+        /// Has the view model build the widgets of the widget set named popupName, and shows them.
+        /// Only the exact text "Online" runs them online.
         /// </summary>
         public void Launch(string popupName, string mode)
         {
-            this._SelectedLauncher = new TabControlWidget();
-            this._SelectedLauncher.Logger = this._Logger;
-            this._SelectedLauncher.Device = this._Device;
-            this._SelectedLauncher.Mode = mode == "Online" ? OperationMode.Online : OperationMode.Offline;
-            this._SelectedLauncher.BuildWidget(popupName);
-            this.launcherHost.Content = this._SelectedLauncher;
+            this._ViewModel._mode = mode == "Online" ? OperationMode.Online : OperationMode.Offline;
+            this._ViewModel.Launch(popupName);
             this.DataContext = this._ViewModel;
         }
 
@@ -86,12 +81,7 @@ namespace DeviceSDD58Series.Controls
         {
             this._ViewModel.CloseWindow -= this.OnCloseWindow;
             this.DataContext = null;
-            this.launcherHost.Content = null;
-            if (this._SelectedLauncher != null)
-            {
-                this._SelectedLauncher.Dispose();
-                this._SelectedLauncher = null;
-            }
+            this._ViewModel.DisposeTabControlWidget();
             this._ViewModel.Dispose();
             this._Device = null;
         }

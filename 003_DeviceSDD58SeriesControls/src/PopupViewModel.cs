@@ -39,6 +39,7 @@ namespace DeviceSDD58Series.Controls
         BitmapFrame _Icon;
         public IClientDevice _device;
         public ILogger _log;
+        public OperationMode _mode;
 
         /// <summary>
         /// Fires when the FrontView is changed forcibly to the foreground app.
@@ -54,7 +55,7 @@ namespace DeviceSDD58Series.Controls
         public event BackWindowToFrontDelegate BackWindowToFront;
 
         /// <summary>
-        /// The base class is constructed with null. Callers assign _device and _log before use.
+        /// The base class is constructed with null. Callers assign _device, _log and _mode before use.
         /// </summary>
         public PopupViewModel() : base(null)
         {            
@@ -631,8 +632,14 @@ namespace DeviceSDD58Series.Controls
                 return false;
             }
 
-            // These subscriptions are undone in DisposeTabControlWidget. The launcher must be set
-            // before Launch is called.
+            _SelectedLauncher = new TabControlWidget();
+            _SelectedLauncher.Logger = _log;
+            _SelectedLauncher.Device = _device;
+            _SelectedLauncher.Mode = _mode;
+            _SelectedLauncher.BuildWidget(widgetSetName);
+            InitializeTitle(widgetSetName);
+
+            // These subscriptions are undone in DisposeTabControlWidget.
             _SelectedLauncher.SelectionChanged += OnWidgetSelectionChanged;
             _SelectedLauncher.WidgetHotStateChanged += OnWidgetHotStateChanged;
             // Sets the initial button state from the current dirty flags.
