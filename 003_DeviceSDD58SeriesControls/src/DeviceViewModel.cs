@@ -39,6 +39,7 @@ namespace DeviceSDD58Series.Controls
          /// </summary>
          object _SelectedMethodLanucher;
          object _SelectedLauncher;
+         object _HeaderContent;
          /// <summary>
          /// Set to false whenever any overlay is pushed. It becomes true again only when a close
          /// handler finds no blocking overlay left.
@@ -243,7 +244,15 @@ namespace DeviceSDD58Series.Controls
             set { _WidgetSetLauncherMap = value; }
         }
 
-        public object HeaderContent { get; set; }
+        public object HeaderContent
+        {
+            get { return _HeaderContent; }
+            set
+            {
+                _HeaderContent = value;
+                OnPropertyChanged("HeaderContent");
+            }
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DeviceViewModel"/> class.

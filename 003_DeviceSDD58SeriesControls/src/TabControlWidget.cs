@@ -289,17 +289,17 @@ namespace DeviceSDD58Series.Controls
     }
 
     /// <summary>
-    /// Shows a framework widget (uDPI.UI.Widget, which is no WPF element) as the control built for
-    /// it, its View.
+    /// Shows a framework widget (uDPI.UI.Widget, which is no WPF element) as the controls built for
+    /// it, one under the other; the theme's data templates show those that are no WPF elements.
     /// </summary>
     internal static class WidgetTemplate
     {
         internal static void AddTo(ResourceDictionary resources)
         {
-            FrameworkElementFactory presenter = new FrameworkElementFactory(typeof(ContentPresenter));
-            presenter.SetBinding(ContentPresenter.ContentProperty, new Binding("View"));
+            FrameworkElementFactory controls = new FrameworkElementFactory(typeof(ItemsControl));
+            controls.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Controls"));
             DataTemplate template = new DataTemplate(typeof(Widget));
-            template.VisualTree = presenter;
+            template.VisualTree = controls;
             resources[template.DataTemplateKey] = template;
         }
     }
