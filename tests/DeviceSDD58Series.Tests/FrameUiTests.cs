@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DeviceSDD58Series.DTMBO;
 using DeviceSDD58Series.UI;
+using Jigfdt.Fdt100;
 using uDPI.Common;
 using uDPI.DataTypes;
 using uDPI.Log;
@@ -110,9 +111,34 @@ namespace DeviceSDD58Series.Tests
     /// <summary>What the DTM tells the UI, through the BO connector of the UI device model.</summary>
     public class BOConnectorTests
     {
-        private readonly UIDeviceModel _Model = new UIDeviceModel(new DeviceSDD58SeriesDtm(DeviceSDD58SeriesDtm.AcDevice));
+        private readonly DeviceSDD58SeriesDtm _Dtm = new DeviceSDD58SeriesDtm(DeviceSDD58SeriesDtm.AcDevice);
+        private readonly UIDeviceModel _Model;
 
-        public BOConnectorTests() { _Model.InitializeLogger(); }
+        public BOConnectorTests()
+        {
+            _Model = new UIDeviceModel(_Dtm);
+            _Model.InitializeLogger();
+        }
+
+        [Fact]
+        public void DtmAnswersTheMenuAndTellsTheUiOfItsStateAndLanguage()
+        {
+            IFdtContainer container = null;
+            int mode = 2;
+            Assert.Null(_Dtm.OnActiveXInit("ui-1", "NoSuchFunction", _Model.GetDtmBOConnector(), ref container, ref mode));
+            Assert.Equal("Parameter", _Dtm.OnActiveXInit("ui-1", "Parameter", _Model.GetDtmBOConnector(), ref container, ref mode));
+            Assert.Equal(OperationMode.Offline, (OperationMode)mode);
+
+            _Dtm.GoOnline();
+            _Dtm.ChangeLanguage(1031);
+            Assert.Equal(OperationMode.Online, _Model.OperationMode);
+            Assert.Equal("Gerät", _Model.Device.ResourceProvider.GetString("lbl_Grp_Device"));
+
+            _Dtm.OnActiveXRelease("ui-1");
+            _Dtm.GoOffline();
+            Assert.Equal(OperationMode.Online, _Model.OperationMode);
+        }
+
 
         [Fact]
         public void LanguageEventSwitchesTheDeviceStrings()
