@@ -72,11 +72,17 @@ namespace uDPI.Configuration
         {
             Type found;
             if (_Types.TryGetValue(name, out found)) return found;
-            found = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => t.Name == name && typeof(ConfigurationElement).IsAssignableFrom(t));
+            found = FindLoadedType(name, typeof(ConfigurationElement));
             if (found != null) _Types[name] = found;
             return found;
+        }
+
+        /// <summary>The class of a loaded assembly with the given simple or full name that is a baseType.</summary>
+        public static Type FindLoadedType(string name, Type baseType)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .FirstOrDefault(t => (t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t));
         }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using uDPI.Common;
+using uDPI.Configuration;
 using uDPI.Data;
 using uDPI.Device;
 using uDPI.Log;
@@ -32,9 +33,7 @@ namespace uDPI.UI
             if (string.IsNullOrEmpty(name)) return null;
             var type = Type.GetType(name, false);
             if (type != null && baseType.IsAssignableFrom(type)) return type;
-            return AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => (t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t));
+            return ConfigurationLoader.FindLoadedType(name, baseType);
         }
 
         /// <summary>Creates, joins and initializes the control of a definition; null when its class is not found.</summary>
