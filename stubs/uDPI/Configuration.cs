@@ -80,9 +80,12 @@ namespace uDPI.Configuration
         /// <summary>The class of a loaded assembly with the given simple or full name that is a baseType.</summary>
         public static Type FindLoadedType(string name, Type baseType)
         {
-            return AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => (t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t));
+            // One scan at a time: Mono's type loading is not safe from several threads at once.
+            lock (_Types) {
+                return AppDomain.CurrentDomain.GetAssemblies()
+                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                    .FirstOrDefault(t => (t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t));
+            }
         }
     }
 }

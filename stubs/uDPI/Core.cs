@@ -21,11 +21,16 @@ namespace uDPI.Core
 
     public class DPIPackage : IDPIPackage
     {
+        private static readonly object _LoadLock = new object();
+
         public DPIPackage(string folder)
         {
             Folder = folder;
-            Definitions = Directory.GetFiles(folder, "*.xml").Where(f => !Path.GetFileName(f).StartsWith("Strings"))
-                .Select(f => XDocument.Load(f).Root).SelectMany(LoadAssemblies).Select(x => ConfigurationLoader.Load(x)).ToList();
+            // One package load at a time: Mono's assembly and type loading is not safe from several threads at once.
+            lock (_LoadLock) {
+                Definitions = Directory.GetFiles(folder, "*.xml").Where(f => !Path.GetFileName(f).StartsWith("Strings"))
+                    .Select(f => XDocument.Load(f).Root).SelectMany(LoadAssemblies).Select(x => ConfigurationLoader.Load(x)).ToList();
+            }
         }
 
         /// <summary>Loads the assemblies a file's root names (an absent one is skipped) and gives its definitions.</summary>
