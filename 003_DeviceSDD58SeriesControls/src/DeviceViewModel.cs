@@ -169,6 +169,7 @@ namespace DeviceSDD58Series.Controls
             set
             {
                 _DeviceViewEnabled = value;
+                OnPropertyChanged("DeviceViewEnabled");
             }
         }
 

@@ -173,9 +173,7 @@ namespace DeviceSDD58Series.UI
             asyncResult.AsyncWaitHandle.WaitOne();
             returnCode = _UIDeviceModel.EndLoadDeviceUI(asyncResult);
                                 
-            // Once loading has been awaited, true is returned; the EndLoadDeviceUI result stays in
-            // returnCode.
-            return true;
+            return returnCode;
         }
 
         /// <summary>

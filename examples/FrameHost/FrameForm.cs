@@ -1,14 +1,19 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using DeviceSDD58Series.DTMBO;
 using DeviceSDD58Series.UI;
 using Jigfdt.Fdt100;
+using uDTMBase.Common;
 namespace FrameHost {
 	/// <summary>
 	/// The frame's window for a DTM user interface: it hosts the ActiveX control, is the container that
-	/// the control asks to close it, and lets the control release itself when the window closes.
+	/// the control asks to close it, and lets the control release itself when the window closes. It
+	/// shows the DTM's user messages in message boxes.
 	/// </summary>
-	class FrameForm:Form, IFdtContainer, IFdtActiveX {
+	class FrameForm:Form, IFdtContainer, IFdtActiveX, IFdtDialog {
+		static readonly MessageBoxIcon[] _Icons = { MessageBoxIcon.Information, MessageBoxIcon.Warning, MessageBoxIcon.Error, MessageBoxIcon.Question };
+
 		readonly DeviceSDD58ActivexControl _Control = new DeviceSDD58ActivexControl() { Dock = DockStyle.Fill };
 
 		public static int Run(DeviceSDD58SeriesDtm dtm, string function) {
@@ -27,6 +32,17 @@ namespace FrameHost {
 		public bool CloseActiveXControlRequest(string invokeId) {
 			BeginInvoke(new Action(Close));
 			return true;
+		}
+
+		/// <summary>
+		/// Shows the message with its title, text, buttons and icon; answers the name of the button
+		/// pressed (WinForms numbers buttons and results as the FDT message does).
+		/// </summary>
+		public string UserDialog(string userMessage) {
+			var message = Serializer<FDTUserMessage>.Deserialize(userMessage);
+			var text = string.Join(Environment.NewLine, message.TextLine.Select(t => t.String));
+			return (string)Invoke(new Func<string>(() => ((uDPI.Common.MessageBoxResult)MessageBox.Show(this, text, message.Title,
+				(MessageBoxButtons)message.MessageButtons, _Icons[(int)message.MessageType])).ToString()));
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e) {

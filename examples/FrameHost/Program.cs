@@ -13,7 +13,7 @@ namespace FrameHost {
 				case "ui":
 					return Ui(args);
 				default:
-					Console.Error.WriteLine("usage: FrameHost print <functionId> [ac|dc] [online|offline] | ui <function> [ac|dc]");
+					Console.Error.WriteLine("usage: FrameHost print <functionId> [ac|dc] [online|offline] | ui <function> [ac|dc] [online|offline]");
 					return 2;
 			}
 		}
@@ -52,15 +52,18 @@ namespace FrameHost {
 		}
 
 		/// <summary>
-		/// ui &lt;function&gt; [ac|dc]: opens the DTM's user interface for the function in a window, as the
+		/// ui &lt;function&gt; [ac|dc] [online|offline]: opens the DTM's user interface for the function in a window, as the
 		/// frame does. It needs WPF, so it runs on Windows only.
 		/// </summary>
 		static int Ui(string[] args) {
 			if (args.Length < 2) {
-				Console.Error.WriteLine("usage: FrameHost ui <function> [ac|dc]");
+				Console.Error.WriteLine("usage: FrameHost ui <function> [ac|dc] [online|offline]");
 				return 2;
 			}
 			var dtm = new DeviceSDD58SeriesDtm(args.Length > 2 && args[2] == "dc" ? DeviceSDD58SeriesDtm.DcDevice : DeviceSDD58SeriesDtm.AcDevice);
+			if (args.Length > 3 && args[3] == "online") {
+				dtm.GoOnline();
+			}
 			return FrameForm.Run(dtm, args[1]);
 		}
 	}

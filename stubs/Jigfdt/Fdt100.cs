@@ -11,4 +11,10 @@ namespace Jigfdt.Fdt100
     {
         bool CloseActiveXControlRequest(string invokeId);
     }
+
+    /// <summary>The frame's user dialogs: shows a DTM's FDT user message (XML text) and answers the name of the button pressed.</summary>
+    public interface IFdtDialog
+    {
+        string UserDialog(string userMessage);
+    }
 }

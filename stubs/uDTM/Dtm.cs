@@ -24,7 +24,7 @@ namespace uDTM.Core
     /// definition chosen at creation, served by a server device over the device, a job manager, a
     /// logger, and the DTM's state, which is offline until the DTM goes online. It is also the
     /// UI connector that its user interfaces talk to: what they ask and what it answers is XML text.
-    /// An unattended frame answers every user dialog with its default result, and progress and
+    /// A frame with dialogs (IFdtDialog) asks the user; an unattended one answers every user dialog with its default result, and progress and
     /// audit-trail entries go to the log.
     /// </summary>
     public abstract class DtmBase : IDtm, IUDtmUIConnector
@@ -92,8 +92,9 @@ namespace uDTM.Core
         {
             var message = Serializer<FDTUserMessage>.Deserialize(userMessage);
             if (message == null) return null;
-            Logger.Info(string.Format("Dialog {0}: {1} -> {2}", message.Title, string.Join(" ", (message.TextLine ?? new List<TextLine>()).Select(t => t.String)), message.MessageDefault));
-            return message.MessageDefault.ToString();
+            var answer = (Container as IFdtDialog)?.UserDialog(userMessage) ?? message.MessageDefault.ToString();
+            Logger.Info(string.Format("Dialog {0}: {1} -> {2}", message.Title, string.Join(" ", (message.TextLine ?? new List<TextLine>()).Select(t => t.String)), answer));
+            return answer;
         }
 
         public void LogAuditTrailEvent(string auditTrailEvent)
