@@ -1,10 +1,14 @@
 // Stand-in for the maker's framework: uDPI.Device client device (the device as the UI sees it: package, strings, UI definitions, reads and writes through the frame UI).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
 using uDPI.Common;
 using uDPI.Core;
 using uDPI.Data;
 using uDPI.DataTypes;
+using uDPI.DataTypes.DataValues;
 using uDPI.Delegates;
 using uDPI.Interfaces;
 using uDPI.Localization;
@@ -43,7 +47,10 @@ namespace uDPI.Device
     /// <summary>
     /// The device on the UI side: the package (its folder and the device definition's name), and
     /// the frame UI that every read, write and message goes through. Reads and writes run at
-    /// once on the calling thread; the callback gets the frame's results.
+    /// once on the calling thread; the callback gets the frame's results (a read value typed by its
+    /// variable's DataType), later through the caller's SynchronizationContext where it has one (the
+    /// WPF dispatcher), else at once. A data item it makes is checked against its variable's
+    /// validators whenever its value changes.
     /// </summary>
     public class ClientDevice : IClientDevice
     {
@@ -93,7 +100,11 @@ namespace uDPI.Device
         {
             DpiList<ReadResult> results;
             FrameUi.Read(context, items, out results);
-            callback?.Invoke(results);
+            foreach (var result in results ?? new DpiList<ReadResult>()) {
+                var definition = FDADeviceConfiguration.GetVariableDefinition(result.Name);
+                if (definition != null) result.Value = DataValue.GetDataValue(DPIUtility.GetDataType(definition.DataType), result.Value).Value;
+            }
+            CallBack(() => callback?.Invoke(results));
             return Completed(results, asyncCallback, state);
         }
 
@@ -101,8 +112,15 @@ namespace uDPI.Device
         {
             DpiList<WriteResult> results;
             FrameUi.Write(context, items, out results);
-            callback?.Invoke(results);
+            CallBack(() => callback?.Invoke(results));
             return Completed(results, asyncCallback, state);
+        }
+
+        private static void CallBack(Action callback)
+        {
+            var context = SynchronizationContext.Current;
+            if (context == null) callback();
+            else context.Post(_ => callback(), null);
         }
 
         private static IAsyncResult Completed(object result, AsyncCallback asyncCallback, object state)
@@ -129,7 +147,14 @@ namespace uDPI.Device
                 _Log?.Error("ClientDevice::CreateBindableDataItem: no variable " + variableName);
                 return null;
             }
-            return ControlFactory.CreateDataItem(definition, mode);
+            var item = ControlFactory.CreateDataItem(definition, mode);
+            var notifier = item as INotifyPropertyChanged;
+            if (notifier != null) notifier.PropertyChanged += (sender, e) => {
+                if (e.PropertyName != "Value") return;
+                var invalid = definition.Children.OfType<ValidatorDefinition>().Any(v => !v.IsValid(item.Value));
+                if (item.IsInvalidData != invalid) item.IsInvalidData = invalid;
+            };
+            return item;
         }
     }
 }

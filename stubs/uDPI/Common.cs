@@ -41,9 +41,12 @@ namespace uDPI.Common
 
     public class GroupDefinition : ConfigurationElement { }
     public class GroupItemDefinition : ConfigurationElement { }
+    /// <summary>A rule that a variable's value keeps: at most MaxLength characters (none when MaxLength is negative).</summary>
     public class ValidatorDefinition : ConfigurationElement
     {
         public string ErrorDescription { get; set; }
+        public int MaxLength { get; set; } = -1;
+        public bool IsValid(object value) { return MaxLength < 0 || System.Convert.ToString(value).Length <= MaxLength; }
     }
 
     public class EnumerationDefinition : ConfigurationElement

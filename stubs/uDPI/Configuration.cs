@@ -77,14 +77,15 @@ namespace uDPI.Configuration
             return found;
         }
 
-        /// <summary>The class of a loaded assembly with the given simple or full name that is a baseType.</summary>
+        /// <summary>The class of a loaded assembly with the given simple or full name that is a baseType; one that can't load here (a WPF element under Mono) is not found.</summary>
         public static Type FindLoadedType(string name, Type baseType)
         {
             // One scan at a time: Mono's type loading is not safe from several threads at once.
             lock (_Types) {
                 return AppDomain.CurrentDomain.GetAssemblies()
-                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                    .FirstOrDefault(t => (t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t));
+                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types; } })
+                    .Where(t => t != null && (t.Name == name || t.FullName == name))
+                    .FirstOrDefault(t => { try { return !t.IsAbstract && baseType.IsAssignableFrom(t); } catch (TypeLoadException) { return false; } });
             }
         }
     }

@@ -1,8 +1,8 @@
-// Stand-in for the maker's framework: uDPI.UI controls (picture, label, data item editor, popup and method launcher) and the method widget's mediator.
-// They are plain classes, no WPF elements: a WPF host shows them through data templates for their types (the package's theme).
+// Stand-in for the maker's framework: uDPI.UI picture control and the method widget's mediator.
+// The picture is a plain class, no WPF element: a WPF host shows it through a data template for its type (the package's theme).
+// The controls that the product's layouts place in WPF panels are WPF elements (PanelControls.cs).
 using System;
 using System.ComponentModel;
-using System.Windows.Input;
 using uDPI.Common;
 using uDPI.Core;
 using uDPI.Data;
@@ -36,7 +36,7 @@ namespace uDPI.Common
 
 namespace uDPI.UI
 {
-    /// <summary>What every control keeps: its definition, device, controller, logger, and whether it is enabled and shown.</summary>
+    /// <summary>What a plain control keeps: its definition, device, controller, logger, and whether it is enabled and shown.</summary>
     public abstract class ControlBase : IControl
     {
         private bool _Enabled = true;
@@ -89,47 +89,6 @@ namespace uDPI.UI
             var package = Device.Package as DPIPackage;
             var source = (Definition as ImageControlDefinition)?.Source;
             if (package != null && !string.IsNullOrEmpty(source)) Path = System.IO.Path.Combine(package.Folder, source);
-        }
-    }
-
-    /// <summary>Shows the text of its definition's label.</summary>
-    public class LabelControl : ControlBase
-    {
-        public string Label { get { return Device?.ResourceProvider.GetString(Definition?.Label); } }
-    }
-
-    /// <summary>Shows and edits one device variable: it makes the variable's bindable data item, which its widget reads and writes.</summary>
-    public class DataItemControl : ControlBase
-    {
-        public string Label { get; private set; }
-        public IDataItem DataItem { get; private set; }
-
-        public override void Initialize()
-        {
-            base.Initialize();
-            var variable = (Definition as DataItemControlDefinition)?.Variable;
-            Label = Device.ResourceProvider.GetString(Device.FDADeviceConfiguration.GetVariableDefinition(variable)?.Label ?? variable);
-            DataItem = Device.CreateBindableDataItem(variable, Controller.Mode);
-            if (DataItem != null) (Controller as WidgetController)?.AddItem(DataItem);
-        }
-    }
-
-    /// <summary>A button (Command) that asks the frame to show a popup or run a method.</summary>
-    public class LauncherControl : ControlBase, ICommand
-    {
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public string Label { get { return Device?.ResourceProvider.GetString(Definition?.Label); } }
-        public ICommand Command { get { return this; } }
-
-        public bool CanExecute(object parameter) { return Enabled; }
-        public void Execute(object parameter) { Launch(); }
-
-        public void Launch()
-        {
-            var definition = (LauncherControlDefinition)Definition;
-            if (!string.IsNullOrEmpty(definition.Method)) Device.FrameUi.LaunchMethod(definition.Method);
-            else Device.FrameUi.LaunchPopup(definition.Popup);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using DeviceSDD58Series.DTMBO;
 using DeviceSDD58Series.UI;
 using uDPI.Common;
@@ -29,6 +30,9 @@ namespace DeviceSDD58Series.Tests
 
         private IWidget Build(WidgetDefinition definition, OperationMode mode)
         {
+            // The tests read as the print job does, with no SynchronizationContext (xunit sets one),
+            // so the device calls back at once.
+            SynchronizationContext.SetSynchronizationContext(null);
             return _Device.ControlFactory.CreateWidget(_Device, definition, mode);
         }
 
