@@ -101,13 +101,11 @@ namespace DeviceSDD58Series.Controls
                                                             }
                                                             if (readResponse != null)
                                                             {
-                                                            // Searches the first read's response rather than
-                                                            // readCompleted.
-                                                            var specialName = readResponse.Find(r => r.Name.Equals(enumDef.SpecialEnumName));
+                                                            var specialName = readCompleted.Find(r => r.Name.Equals(enumDef.SpecialEnumName));
                                                                 if (specialName != null)
                                                                 {
                                                                     var serialName = specialName.GetValue() as object;
-                                                                    var enumItemName = readResponse.Find(r => r.Name.Equals(enumDef.Name));
+                                                                    var enumItemName = readCompleted.Find(r => r.Name.Equals(enumDef.Name));
                                                                     if ((enumItemName == null) || (enumItemName.GetValue() == null))
                                                                     {
                                                                         _Log.Error("BindableSpecialEnumVariable::RefreshEnumItems:Read Response Resultcollection value is Null", LogType.FileOnly);

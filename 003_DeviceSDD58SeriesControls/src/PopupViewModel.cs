@@ -317,7 +317,7 @@ namespace DeviceSDD58Series.Controls
             {
                 string windowTitle = _device.ResourceProvider.GetString("res_ApplicationTitle");
                 // The prompt defaults to Yes, so accepting it applies all pages.
-                MessageBoxResult applyResult = _device.ShowMessageBox("res_ApplyMsgbox", windowTitle, MessageButtons.YesNoCancel, MessageType.Warning, MessageBoxResult.Yes);
+                MessageBoxResult applyResult = _device.ShowMessageBox(_device.ResourceProvider.GetString("res_ApplyMsgbox"), windowTitle, MessageButtons.YesNoCancel, MessageType.Warning, MessageBoxResult.Yes);
 
                 if (applyResult == MessageBoxResult.Yes)
                 {
