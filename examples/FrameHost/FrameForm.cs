@@ -41,8 +41,9 @@ namespace FrameHost {
 		public string UserDialog(string userMessage) {
 			var message = Serializer<FDTUserMessage>.Deserialize(userMessage);
 			var text = string.Join(Environment.NewLine, message.TextLine.Select(t => t.String));
-			return (string)Invoke(new Func<string>(() => ((uDPI.Common.MessageBoxResult)MessageBox.Show(this, text, message.Title,
-				(MessageBoxButtons)message.MessageButtons, _Icons[(int)message.MessageType])).ToString()));
+			Func<string> show = () => ((uDPI.Common.MessageBoxResult)MessageBox.Show(this, text, message.Title,
+				(MessageBoxButtons)message.MessageButtons, _Icons[(int)message.MessageType])).ToString();
+			return InvokeRequired ? (string)Invoke(show) : show();
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e) {
