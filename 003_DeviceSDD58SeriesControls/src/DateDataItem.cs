@@ -52,21 +52,18 @@ namespace DeviceSDD58Series.Controls
         /// </summary>
         public override void GetFormatedText()
         {
-            // DateTime values are shown as date only; a numeric value is read as seconds added to
-            // 1 January 1996, so 86400 becomes 2 January 1996.
+            // DateTime values, and text that reads as a date, are shown as date only; a numeric
+            // value is read as seconds added to 1 January 1996, so 86400 becomes 2 January 1996.
             if (Value == null)
             {
 
                 _Log.Debug("DateDataItem :: GetFormatedText : Value is Null.");
                 return;
             }
-            if (Value is DateTime)
+            DateTime dt;
+            if ((Value is DateTime || Value is string) && DateTime.TryParse(Value.ToString(), out dt))
             {
-                DateTime dt;
-                if (DateTime.TryParse(Value.ToString(), out dt))
-                {
-                    _text = dt.Date.ToString(CultureInfo.CurrentCulture);
-                }
+                _text = dt.Date.ToString(CultureInfo.CurrentCulture);
             }
             else
             {

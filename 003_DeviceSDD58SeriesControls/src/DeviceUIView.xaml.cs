@@ -336,7 +336,7 @@ namespace DeviceSDD58Series.Controls
             ViewModel.WidgetStack.Clear();
             if (_MenuSelected != null)
             {
-                TreeView treeView = e.Source as TreeView;
+                TreeView treeView = sender as TreeView;
                 if (treeView != null)
                 {
                     if (treeView.SelectedItem != null)

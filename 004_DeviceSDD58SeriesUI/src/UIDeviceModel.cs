@@ -56,6 +56,9 @@ namespace DeviceSDD58Series.UI
             var operation = new AsyncOperation<bool>(callback, state);
             _View = CreateView(menu);
             bool loaded = _View.Initialize(menu);
+            // A view loaded while the DTM is offline is taken offline, as when the DTM goes offline later.
+            if (OperationMode == OperationMode.Offline)
+                _View.OnOnlineStateChanged(false);
             viewLoaded(_View);
             operation.Complete(loaded);
             return operation;
