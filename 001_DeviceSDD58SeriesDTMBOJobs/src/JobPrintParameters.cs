@@ -133,8 +133,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 			}
 			else
 			{
-				// In online mode the model is read from the device to pick a model-specific
-				// picture. When the read fails or the model is unknown, the device definition
+				// In online mode the model is read from the device, and waited on, to pick a
+				// model-specific picture. When the read fails or the model is unknown, the device definition
 				// picture is used instead.
 				_Device.Read(new OperationContext() { OperationMode = uDPI.Common.OperationMode.Online }, new DpiList<ReadSpecifier>() {
 					new ReadSpecifier("Model_data")}, (DpiList<ReadResult> readCallback) => {
@@ -171,7 +171,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 					if (null == documentVariables.GraphicReference) {
 						documentVariables.GraphicReference = new List<GraphicReference>() { new GraphicReference() { Path = _Device.DeviceDefinition.Path } };
 					}
-				}, null, null);
+				}, null, null).AsyncWaitHandle.WaitOne();
 			}
 
 			
@@ -219,7 +219,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 						short percent = (short)(((float)numOfItems / (float)printItemcount) * 100);
 						_ProgressCallBack(new ProgressInfo(percent));
 
-						var failedResult = readResponse.Find((ReadResult R) => {
+						var failedResult = null == readResponse ? null : readResponse.Find((ReadResult R) => {
 							return R.IsStatusBad();
 						});
 
@@ -602,7 +602,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 		/// Returns the variables needed to resolve a unit. Fixed units need none. Special units
 		/// need the unit code and the special-unit label. PV units need every child of each record
 		/// group. Any other unit needs its unit variable. The list is empty when no unit is
-		/// defined.
+		/// defined or the unit is not found.
 		/// </summary>
 		private DpiList<ReadSpecifier> GetUnitVariable(VariableDefinition variableDefinition) {
 			var dd = new DpiList<ReadSpecifier>();
@@ -611,8 +611,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 			}
 
 			var unitVarDefn = _Device.FDADeviceConfiguration.GetVariableDefinition(variableDefinition.Unit);
-			if (!(unitVarDefn is FixedUnitVariableDefinition)) {
-				if (null != unitVarDefn && unitVarDefn is SpecialUnitVariableDefinition) {
+			if (null != unitVarDefn && !(unitVarDefn is FixedUnitVariableDefinition)) {
+				if (unitVarDefn is SpecialUnitVariableDefinition) {
 					dd.Add(new ReadSpecifier( unitVarDefn.Name));
 					dd.Add(new ReadSpecifier(unitVarDefn.SpecialUnit));
 				}
@@ -731,8 +731,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 		/// </summary>
 		/// <param name="isDisposed">[inout] Indicates whether the object has been disposed before or not</param>
 		protected override void Dispose(bool isDisposed) {
-			// Closes the wait events and drops the callbacks and logger only on an explicit
-			// dispose.
+			// Unhooks from the managers, closes the wait events and drops the callbacks and logger
+			// only on an explicit dispose.
 			if (isDisposed) {
 				if (null != _FormatterResetEvent) {
 					_FormatterResetEvent.Close();
@@ -742,6 +742,14 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				if (null != _FeatureResetEvent) {
 					_FeatureResetEvent.Close();
 					_FeatureResetEvent = null;
+				}
+
+				if (null != _Device && null != _Device.FormatterManager) {
+					_Device.FormatterManager.FormattersReadComplete -= FormatterManager_OnAllFormattersReadComplete;
+				}
+
+				if (null != _Device && null != _Device.FeatureManager) {
+					_Device.FeatureManager.FeaturesReadComplete -= FeatureManager_OnAllFeaturesReadComplete;
 				}
 
 				_ProgressCallBack = null;

@@ -88,5 +88,17 @@ namespace DeviceSDD58Series.Tests
             Assert.Equal("Special", UnitOf(process, "Flow"));
             Assert.Equal("255", UnitOf(process, "Level"));
         }
+
+        [Fact]
+        public void AUnitThatIsNotInThePackageLeavesTheItemWithoutAUnit()
+        {
+            var dtm = OnlineDtm();
+            dtm.Package.Find<uDPI.Common.VariableDefinition>("Temperature").Unit = "No_such_unit";
+
+            var temperature = dtm.GetDocumentation(1, null).ChildDocumentVariables[2].DocumentVariable[1];
+
+            Assert.Equal(new[] { "Temperature", "21.4" }, new[] { temperature.Name, temperature.Display });
+            Assert.Null(temperature.Unit);
+        }
     }
 }
