@@ -29,8 +29,7 @@ namespace DeviceSDD58Series.Controls
 
         public override void RefreshEnumItems()
         {
-            // Filled inside the read callback; the write at the end of this method can run before
-            // that callback has set it.
+            // Filled inside the read callback, which also writes it back once the list is built.
             object rememberableItemValue = null;
             DpiList<ReadSpecifier> specialNames = new DpiList<ReadSpecifier>();
 
@@ -85,7 +84,7 @@ namespace DeviceSDD58Series.Controls
                                                 {
                                                     if ((_device != null) && (readCompleted != null))
                                                     {
-                                                        foreach (var spName in specialNames)
+                                                        foreach (var spName in specialNames.Where(s => s.Name.Equals(enumItemDef.SpecialEnumName)))
                                                         {
                                                             if (_enumerationDefinition == null)
                                                             {
@@ -148,16 +147,6 @@ namespace DeviceSDD58Series.Controls
                                         }
                                     }
                                 }
-                            }
-                }), null, null);
-            }
-
-            // Checked right away, before the asynchronous reads have added any items.
-            if ((CurrentEnumDataValue != null) && (!Enumeration.Contains(CurrentEnumDataValue)))
-            {
-                CurrentEnumDataValue = null;
-            }
-                
                     if (!string.IsNullOrEmpty(_enumerationDefinition.RememberableItem))
                     {
                         DpiList<WriteSpecifier> writeList = new DpiList<WriteSpecifier>();
@@ -179,6 +168,15 @@ namespace DeviceSDD58Series.Controls
                         }), null, null);
 
                     }
+                            }
+                }), null, null);
+            }
+
+            // Checked right away, before the asynchronous reads have added any items.
+            if ((CurrentEnumDataValue != null) && (!Enumeration.Contains(CurrentEnumDataValue)))
+            {
+                CurrentEnumDataValue = null;
+            }
          
         }
     }

@@ -544,7 +544,7 @@ namespace DeviceSDD58Series.Controls
                     imgBitmap.BeginInit();
                     // The stream is closed when the using block ends, so the image has to be fully
                     // decoded before then; Freeze lets other threads use it.
-                    imgBitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.None;
+                    imgBitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                     imgBitmap.StreamSource = imageStream;
                     imgBitmap.EndInit();
                     imgBitmap.Freeze();

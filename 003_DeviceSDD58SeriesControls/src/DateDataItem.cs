@@ -74,13 +74,12 @@ namespace DeviceSDD58Series.Controls
                     int _count = 0;
                     int.TryParse(Value.ToString(), out _count);
 
-                    // A zero count sets "None", but this is overwritten below when a display
+                    // A zero value sets "None", but this is overwritten below when a display
                     // format is set.
-                    if (_count == 0) _text = "None";
+                    if (data == 0) _text = "None";
                     DateTime dtt = new DateTime(1996, 1, 1) + ts;
-                    // With no display format, the numeric value leaves _text unchanged apart from
-                    // the "None" case.
-                    if (string.IsNullOrEmpty(_Format)) return;
+                    // With no display format, a nonzero value is shown as date only.
+                    if (string.IsNullOrEmpty(_Format)) { if (data != 0) _text = dtt.Date.ToString("d", CultureInfo.CurrentCulture); return; }
                     _text = string.Format(_Format, dtt);
                 }
             }
@@ -98,15 +97,17 @@ namespace DeviceSDD58Series.Controls
        /// </summary>
         public override void SetUserValue(object value)
         {
-            // Input that does not parse as a date is ignored without a log entry; _CurrentDate is
-            // still overwritten, with MinValue.
+            // Input that does not parse as a date is ignored without a log entry, and _CurrentDate
+            // keeps its date.
             if(value == null)
             {
                 _Log.Info("DateDataItem :: SetUserValue : value is Null.");
                 return;
             }
-            if(DateTime.TryParse(value.ToString(), out _CurrentDate))
+            DateTime date;
+            if(DateTime.TryParse(value.ToString(), out date))
             {
+                _CurrentDate = date;
                 base.SetUserValue(_CurrentDate);
                 // Raised again because the base method may return early without notifying.
                 base.OnPropertyChanged("Value");

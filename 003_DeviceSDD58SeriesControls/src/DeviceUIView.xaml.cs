@@ -60,8 +60,8 @@ namespace DeviceSDD58Series.Controls
             get { return _ViewModel; }
             set
             {
-                // Null is ignored, so the ViewModel setter can never clear the view model,
-                // including during Dispose.
+                // Null is ignored, so the ViewModel setter can never clear the view model; Dispose
+                // clears the field itself.
                 if (value != null)
                 {
                     _ViewModel = value;
@@ -364,9 +364,9 @@ namespace DeviceSDD58Series.Controls
                                     }
                                     else
                                     {
-                                        if (!selectedData.IsMenuItem)
+                                        if (!selectedData.IsMenuItem && selectedData.Children.Count() > 0)
                                         {
-                                            // This throws if a group node has no children.
+                                            // A group node with no children opens nothing.
                                             _MenuSelected.Invoke(selectedData.Children[0]);
                                         }
                                     }
@@ -561,7 +561,7 @@ namespace DeviceSDD58Series.Controls
                 if (ViewModel != null)
                 {
                     ViewModel.Dispose();
-                    ViewModel = null;
+                    _ViewModel = null;
                 }
                 _Device = null;
                 _Package = null;

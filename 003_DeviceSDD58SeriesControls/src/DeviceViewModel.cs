@@ -149,7 +149,7 @@ namespace DeviceSDD58Series.Controls
             set
             {
                 _MenuList = value;
-                OnPropertyChanged("Layout");
+                OnPropertyChanged("MenuList");
             }
         }
 
@@ -447,7 +447,7 @@ namespace DeviceSDD58Series.Controls
                 }
                 imageSource = new BitmapImage();
                 imageSource.BeginInit();
-                imageSource.CacheOption = BitmapCacheOption.None;
+                imageSource.CacheOption = BitmapCacheOption.OnLoad;
                 imageSource.StreamSource = mystream;
                 imageSource.EndInit();
                 imageSource.Freeze();
@@ -592,7 +592,7 @@ namespace DeviceSDD58Series.Controls
             if (activeTabItem != null)
             {
                 IWidget widget = activeTabItem.Content as IWidget;
-                if (widget != null || !string.IsNullOrEmpty(widget.WidgetName))
+                if (widget != null && !string.IsNullOrEmpty(widget.WidgetName))
                     ApplyEnable = widget.IsDirty;
             }
             // Apply All is offered only when there are at least two tabs, and it is enabled by the
@@ -652,7 +652,8 @@ namespace DeviceSDD58Series.Controls
 
         /// <summary>
         /// Closes the top popup overlay: it disposes it, pops one stack entry, and either
-        /// re-enables the device view when the stack is empty or makes the next entry current.
+        /// re-enables the device view when the stack is empty or makes the next popup overlay on
+        /// the stack, if any, current, and a method overlay on top of the stack the shown one.
         /// </summary>
         private void OnOverlayClosed(object sender)
         {
@@ -668,7 +669,9 @@ namespace DeviceSDD58Series.Controls
             }
             else
             {
-                SelectedMethodLanucher = _WidgetStack.Peek();
+                SelectedMethodLanucher = _WidgetStack.OfType<Overlay>().FirstOrDefault();
+                if (_WidgetStack.Peek() is MethodOverlay)
+                    SelectedPopupLanucher = _WidgetStack.Peek();
             }
 
             // After the stack bookkeeping, focus returns to the remaining overlay's active widget
@@ -690,7 +693,8 @@ namespace DeviceSDD58Series.Controls
 
         /// <summary>
         /// Closes the top method overlay. A remaining Overlay on the stack counts as "no method
-        /// overlay", so the popup launcher is cleared in that case.
+        /// overlay", so the popup launcher is cleared in that case, and the device view stays
+        /// disabled while the Overlay is open.
         /// </summary>
         private void OnCloseMethodOverlayClicked(object sender)
         {
@@ -703,7 +707,7 @@ namespace DeviceSDD58Series.Controls
             if (_WidgetStack.Count == 0 || _WidgetStack.Peek() is Overlay)
             {
                 SelectedPopupLanucher = null;
-                DeviceViewEnabled = true;
+                DeviceViewEnabled = _WidgetStack.Count == 0;
             }
             else            
                 SelectedPopupLanucher = _WidgetStack.Peek();

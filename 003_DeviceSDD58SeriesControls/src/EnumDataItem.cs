@@ -130,8 +130,9 @@ namespace DeviceSDD58Series.Controls
             {
                 return;
             }
-            // A plain value is matched to an item by its string form, so 1 and "1" find the same
-            // item.
+            // An EnumItem passed in becomes the current item. A plain value is matched to an item
+            // by its string form, so 1 and "1" find the same item.
+            CurrentEnumDataValue = value as EnumItem;
             if (!(value is EnumItem))
             {
                 //To avoid UI exception, When the data type is Bool. we need to parse the value to Bool.
@@ -157,8 +158,6 @@ namespace DeviceSDD58Series.Controls
                     .Where(e => e.Value.ToString().Equals(value.ToString()))
                     .FirstOrDefault();
             }
-            // An EnumItem passed in is not stored here, so the previous current item is used in
-            // that case.
             if (_currentEnumDataValue == null)
             {
                 return;
@@ -181,13 +180,14 @@ namespace DeviceSDD58Series.Controls
             // "enumItem".
             if (!(value is EnumItem) && Enumeration.Where(e => e.Value.ToString().Equals(value.ToString())).FirstOrDefault() == null)
                 { throw new ArgumentNullException("enumItem"); }
+            _currentEnumDataValue = value as EnumItem ?? Enumeration.Where(e => e.Value.ToString().Equals(value.ToString())).FirstOrDefault();
             if (_currentEnumDataValue == null)
             {
                 _Log.Error("EnumDataItem :: SetManualValue : CurrentEnumDataValue is NUll.",LogType.FileOnly);
                 return;
             }
             OldValue = _userValue;
-            // The value written is the current item's value, not the value passed in.
+            // The item of the value passed in is now current, so its value is written.
             Value = _currentEnumDataValue.Value;
             IsHot = setHot;
         }

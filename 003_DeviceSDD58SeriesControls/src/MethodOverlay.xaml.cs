@@ -66,9 +66,9 @@ namespace DeviceSDD58Series.Controls
             {
                 if (icoStream != null)
                 {
-                    // BitmapFrame.Create reads the stream now, with default caching, so the stream
+                    // BitmapFrame.Create reads the stream now, as it caches on load, so the stream
                     // can be closed when the using block ends.
-                    this.imgIcon.Source = BitmapFrame.Create(icoStream);
+                    this.imgIcon.Source = BitmapFrame.Create(icoStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     icoStream.Close();
                 }
                 else

@@ -40,6 +40,8 @@ namespace DeviceSDD58Series.Controls
         public IClientDevice _device;
         public ILogger _log;
         public OperationMode _mode;
+        // The dispatcher of the thread that creates the view model, the UI thread.
+        Dispatcher _Dispatcher = Dispatcher.CurrentDispatcher;
 
         /// <summary>
         /// Fires when the FrontView is changed forcibly to the foreground app.
@@ -415,7 +417,7 @@ namespace DeviceSDD58Series.Controls
 
                 bool errorExist = widget.Controller.HandleErrorWarningMessages(writeResponse);
 
-                if (Dispatcher.CurrentDispatcher.CheckAccess())
+                if (_Dispatcher.CheckAccess())
                 {
                     if (errorExist && ForegroundWindowChanged != null)
                     {
@@ -432,7 +434,7 @@ namespace DeviceSDD58Series.Controls
                 }
                 else
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvoke(new System.Action(() =>
+                    _Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         if (errorExist && ForegroundWindowChanged != null)
                         {
@@ -569,7 +571,7 @@ namespace DeviceSDD58Series.Controls
             // Both buttons start disabled and are enabled only when a dirty widget is found.
             IsApplyButtonEnabled = false;
             IsApplyAllButtonEnabled = false;
-            if (Dispatcher.CurrentDispatcher.CheckAccess())
+            if (_Dispatcher.CheckAccess())
             {
                 if (_SelectedLauncher != null)
                 {
@@ -603,7 +605,7 @@ namespace DeviceSDD58Series.Controls
             {
                 // Off the dispatcher thread, the same method is queued to run again there, because
                 // the setters raise property-change notifications.
-                Dispatcher.CurrentDispatcher.BeginInvoke(new System.Action(() =>
+                _Dispatcher.BeginInvoke(new System.Action(() =>
                 {
                     SetButtonEnableStatus();
                 }));

@@ -115,9 +115,8 @@ namespace DeviceSDD58Series.Controls
             this.SetMargin(stackLayout);
 
             KeyboardNavigation.SetTabNavigation(this, KeyboardNavigationMode.Continue);
-            // This sets IsEnabled directly and leaves _enabled unchanged, so the Enabled getter
-            // can disagree with the control until Enabled is assigned.
-            this.IsEnabled = this.Definition.Enabled;
+            // Through Enabled, so _enabled and IsEnabled agree.
+            this.Enabled = this.Definition.Enabled;
         }
 
         void SetAlignments(StackLayoutDefinition stackLayout)

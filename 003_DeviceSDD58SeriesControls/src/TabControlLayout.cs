@@ -174,9 +174,9 @@ namespace DeviceSDD58Series.Controls
 
             foreach (uDPI.Configuration.IConfigurationElement child in layout.Children)
             {
-                // The direct cast throws on a child that is not a TabItemDefinition; the null
-                // check catches only null entries.
-                TabItemDefinition childControlDefinition = (TabItemDefinition)child;
+                // A child that is not a TabItemDefinition reads as null, so the check below logs
+                // it and ends the build.
+                TabItemDefinition childControlDefinition = child as TabItemDefinition;
                 if (childControlDefinition == null)
                 {
                     this.Logger.Error(nameof(TabControlLayout) + "::" + nameof(Initialize) + ": " + "Failed to Initialize TabControl Layout. Children control definition is null", uDPI.Log.LogType.FILE);
@@ -202,6 +202,13 @@ namespace DeviceSDD58Series.Controls
         }
         public virtual void Dispose(bool disposable)
         {
+            // The tabs are WPF elements, so from another thread the whole disposal runs on the UI
+            // thread, with a blocking Invoke.
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new System.Action(() => this.Dispose(disposable)));
+                return;
+            }
             if (disposable)
             {
                 if (this.Items != null)

@@ -124,9 +124,8 @@ namespace DeviceSDD58Series.Controls
 
             KeyboardNavigation.SetTabNavigation(this, KeyboardNavigationMode.Continue);
 
-            // This sets IsEnabled directly and leaves the Enabled backing field untouched, so
-            // Enabled can read false while the panel is enabled.
-            this.IsEnabled = Definition.Enabled;
+            // Through Enabled, so its backing field and IsEnabled agree.
+            this.Enabled = Definition.Enabled;
         }
 
         private void SetOrientation(WrapLayoutDefinition wrapLayout)
