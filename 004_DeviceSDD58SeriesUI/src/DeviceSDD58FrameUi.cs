@@ -291,7 +291,7 @@ namespace DeviceSDD58Series.UI
                 return MessageBoxResult.None;
             }
             string fdtUserMessageEventResponse = _UDtmUIConnector.ShowUserDialog(fdtUserMessageEvent);
-            ResultMessage result = ResultMessage.None;
+            MessageBoxResult result = MessageBoxResult.None;
             // Unlike the other overloads, this one reads the reply as an FDTUserMessageRoot
             // document and takes its ResultMessage. A reply that does not deserialize, or that
             // lacks the inner message, yields None.

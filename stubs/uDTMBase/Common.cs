@@ -53,15 +53,6 @@ namespace uDTMBase.Common
         public UserLevel UserLevel { get; set; }
     }
 
-    /// <summary>A user's answer to a message; converts to and from the message box result.</summary>
-    public struct ResultMessage
-    {
-        public static readonly ResultMessage None = MessageBoxResult.None;
-        public MessageBoxResult Value { get; set; }
-        public static implicit operator ResultMessage(MessageBoxResult value) { return new ResultMessage { Value = value }; }
-        public static implicit operator MessageBoxResult(ResultMessage message) { return message.Value; }
-    }
-
     public class TextLine
     {
         public string String { get; set; }
@@ -75,7 +66,7 @@ namespace uDTMBase.Common
         public MessageType MessageType { get; set; }
         public ResultStatus ResultStatus { get; set; }
         public MessageBoxResult MessageDefault { get; set; }
-        public ResultMessage ResultMessage { get; set; }
+        public MessageBoxResult ResultMessage { get; set; }
     }
 
     public class FDTUserMessageRoot
