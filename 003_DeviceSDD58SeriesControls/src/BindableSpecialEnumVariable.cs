@@ -80,7 +80,7 @@ namespace DeviceSDD58Series.Controls
                                                 specialNames.Add(new ReadSpecifier(enumItemDef.SpecialEnumName));
                                             //Reading Special enum name separately.
                                             //Ex : drumserial.
-                                                _device.Read(new OperationContext() { OperationMode = _operationMode }, itemsToRead, (DeviceReadCallback)((readCompleted) =>
+                                                _device.Read(new OperationContext() { OperationMode = _operationMode }, new DpiList<ReadSpecifier>(itemsToRead), (DeviceReadCallback)((readCompleted) =>
                                                 {
                                                     if ((_device != null) && (readCompleted != null))
                                                     {

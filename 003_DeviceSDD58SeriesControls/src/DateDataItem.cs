@@ -63,7 +63,7 @@ namespace DeviceSDD58Series.Controls
             DateTime dt;
             if ((Value is DateTime || Value is string) && DateTime.TryParse(Value.ToString(), out dt))
             {
-                _text = dt.Date.ToString(CultureInfo.CurrentCulture);
+                _text = dt.Date.ToString("d", CultureInfo.CurrentCulture);
             }
             else
             {

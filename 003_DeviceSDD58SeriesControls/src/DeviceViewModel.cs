@@ -960,6 +960,8 @@ namespace DeviceSDD58Series.Controls
                 }
                 if (_WidgetStack != null)
                 {
+                    foreach (IDisposable overlay in _WidgetStack)
+                        overlay.Dispose();
                     _WidgetStack.Clear();
                     _WidgetStack = null;
                 }

@@ -184,7 +184,7 @@ namespace DeviceSDD58Series.Controls
             {
                 if (null != icoStream)
                 {
-                    _Icon = BitmapFrame.Create(icoStream);
+                    _Icon = BitmapFrame.Create(icoStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     icoStream.Close();
                 }
                 else
