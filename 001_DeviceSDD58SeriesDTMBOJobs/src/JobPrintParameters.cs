@@ -134,8 +134,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 			else
 			{
 				// In online mode the model is read from the device, and waited on, to pick a
-				// model-specific picture. When the read fails or the model is unknown, the device definition
-				// picture is used instead.
+				// model-specific picture. When the read fails or the model is unknown, the device
+				// definition picture is used instead.
 				_Device.Read(new OperationContext() { OperationMode = uDPI.Common.OperationMode.Online }, new DpiList<ReadSpecifier>() {
 					new ReadSpecifier("Model_data")}, (DpiList<ReadResult> readCallback) => {
 

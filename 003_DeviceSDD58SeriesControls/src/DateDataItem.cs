@@ -79,7 +79,11 @@ namespace DeviceSDD58Series.Controls
                     if (data == 0) _text = "None";
                     DateTime dtt = new DateTime(1996, 1, 1) + ts;
                     // With no display format, a nonzero value is shown as date only.
-                    if (string.IsNullOrEmpty(_Format)) { if (data != 0) _text = dtt.Date.ToString("d", CultureInfo.CurrentCulture); return; }
+                    if (string.IsNullOrEmpty(_Format))
+                    {
+                        if (data != 0) _text = dtt.Date.ToString("d", CultureInfo.CurrentCulture);
+                        return;
+                    }
                     _text = string.Format(_Format, dtt);
                 }
             }
