@@ -232,7 +232,6 @@ namespace DeviceSDD58Series.Controls
             }
             List<IWidget> widgetsToBeWritten = _SelectedLauncher.Widgets;
             StringBuilder invalidItems = null;
-            _NoOfWidgetsBeingWritten = 0;
 
             // Check, if any item (in any widget) has warning messages, 'DO NOT APPLY' that value to the UI.
             // Restore the UI value for that item and mark it as not hot.
@@ -269,8 +268,6 @@ namespace DeviceSDD58Series.Controls
         /// </summary>
         public virtual void OnApply()
         {
-            _NoOfWidgetsBeingWritten = 0;
-
             if (_SelectedLauncher == null)
             {
                 _log.Error("PopupViewModel::OnApply: Failed to write widget items. Select launcher is Null", LogType.FileOnly);
@@ -401,19 +398,19 @@ namespace DeviceSDD58Series.Controls
             }
 
             // Counted before the async write is queued, so the counter holds the number of writes
-            // still awaiting a response. OnApply and OnApplyAll reset it to zero before queuing.
-            _NoOfWidgetsBeingWritten++;
+            // still awaiting a response, across every Apply, Apply all and close.
+            System.Threading.Interlocked.Increment(ref _NoOfWidgetsBeingWritten);
 
             widget.Controller.WriteHotItemsAsync(Priorities.NORMAL, delegate(DpiList<WriteResult> writeResponse)
             {
+                // Every response, a null one too, ends a pending write. The close check below
+                // relies on it reaching zero after the last write.
+                int noOfWidgetsStillBeingWritten = System.Threading.Interlocked.Decrement(ref _NoOfWidgetsBeingWritten);
                 if (writeResponse == null)
                 {
                     _log.Error("PopupViewModel::WriteWidgetItem: " + string.Format("Failed to write widget items for {0}. Write response is Null", widget), LogType.FileOnly);
                     return;
                 }
-                // Decremented only for a non-null response. The close check below relies on it
-                // reaching zero after the last write.
-                _NoOfWidgetsBeingWritten--;
 
                 bool errorExist = widget.Controller.HandleErrorWarningMessages(writeResponse);
 
@@ -450,7 +447,7 @@ namespace DeviceSDD58Series.Controls
                 }
 
                 // After writing the last widget, close the popup window
-                if (_IsCloseRequestFired && _NoOfWidgetsBeingWritten == 0 && CloseWindow != null)
+                if (_IsCloseRequestFired && noOfWidgetsStillBeingWritten == 0 && CloseWindow != null)
                 {
                     CloseWindow();
                 }
