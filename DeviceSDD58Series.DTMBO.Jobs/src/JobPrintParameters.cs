@@ -15,7 +15,7 @@ using uDTM.DataTypes;
 using OperationMode = uDTM.DataTypes.OperationMode;
 namespace DeviceSDD58Series.DTMBO.Jobs {
 	internal class JobPrintParameters:Job {
-		#region "Memebers"
+		#region "Members"
 
 		int _FuncCallID;
 		uint _Index;
@@ -93,35 +93,35 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 
 			// The print layout is looked up by the function call ID as a string, so the layout
 			// keys must match that ID's decimal text.
-			PrintDefinition printGroup = _Device.FDADeviceConfiguration.GetPrintDefinition(_FuncCallID.ToString());
+			PrintDefinition printDefinition = _Device.FDADeviceConfiguration.GetPrintDefinition(_FuncCallID.ToString());
 
-			if(null == printGroup || printGroup.GetChildren().Count == 0) {
+			if(null == printDefinition || printDefinition.GetChildren().Count == 0) {
 				_Logger.Error(string.Format("JobPrintParameters:GetDocumentation:Unable to find the print definition for function ID {0}", _FuncCallID.ToString()));
-				(_AsyncResult as AsyncOperation<object>).Complete(null); ;
+				(_AsyncResult as AsyncOperation<object>).Complete(null);
 				return;
 			}
 			
 
-			documentVariables.Name = _Device.ResourceProvider.GetString(printGroup.Label);
+			documentVariables.Name = _Device.ResourceProvider.GetString(printDefinition.Label);
 
-			int numOfItems = 0;
-			int printItemcount = 0;
+			int completedReads = 0;
+			int printItemCount = 0;
 
 			// Update Total items count
 			var items = new List<PrintItemDefinition>();
 			
 			// Every item across all groups is counted up front so that progress can be reported
 			// against the full total.
-			foreach (PrintGroupDefinition grp in printGroup.GetChildren()) {
+			foreach (PrintGroupDefinition grp in printDefinition.GetChildren()) {
 				foreach (PrintItemDefinition printItem in grp.Children) {
 					items.Add(printItem);
 				}
 			}
-			printItemcount = items.Count;
+			printItemCount = items.Count;
 
-			if (printItemcount == 0) {
+			if (printItemCount == 0) {
 				_Logger.Error(string.Format("JobPrintParameters:GetDocumentation:No Print Items available in the Print {0}", _FuncCallID.ToString()));
-				(_AsyncResult as AsyncOperation<object>).Complete(null); ;
+				(_AsyncResult as AsyncOperation<object>).Complete(null);
 				return;
 			}
 			documentVariables.ChildDocumentVariables = new List<DocumentVariables>();
@@ -137,10 +137,10 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				// model-specific picture. When the read fails or the model is unknown, the device
 				// definition picture is used instead.
 				_Device.Read(new OperationContext() { OperationMode = uDPI.Common.OperationMode.Online }, new DpiList<ReadSpecifier>() {
-					new ReadSpecifier("Model_data")}, (DpiList<ReadResult> readCallback) => {
+					new ReadSpecifier("Model_data")}, (DpiList<ReadResult> readResults) => {
 
-					if (null != readCallback) {
-						var modelReadResult = readCallback.Find((ReadResult I) => {
+					if (null != readResults) {
+						var modelReadResult = readResults.Find((ReadResult I) => {
 							return I.Name.Equals("Model_data");
 						});
 
@@ -177,14 +177,14 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 			
 
 			
-			foreach (PrintGroupDefinition printGroupItem in printGroup.GetChildren()) {
+			foreach (PrintGroupDefinition printGroup in printDefinition.GetChildren()) {
 
 				var childDocumentVariables = new DocumentVariables();
 
-				childDocumentVariables.Name = _Device.ResourceProvider.GetString(printGroupItem.Label);
+				childDocumentVariables.Name = _Device.ResourceProvider.GetString(printGroup.Label);
 				childDocumentVariables.DocumentVariable = new List<DocumentVariable>();
 
-				foreach (PrintItemDefinition printItem in printGroupItem.Children) {
+				foreach (PrintItemDefinition printItem in printGroup.Children) {
 
 					var documentVariable = new DocumentVariable();
 
@@ -193,7 +193,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 					if (null == variableDefinition) {
 						// Items without a variable definition are taken out of the total so the
 						// progress percentage can still reach 100.
-						printItemcount--;
+						printItemCount--;
 						continue;
 					}
 
@@ -201,7 +201,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 						if (!_Device.IsFeatureSetMatch(variableDefinition.IncludeIf)) {
 							// Items whose feature condition does not match the device are skipped
 							// and also taken out of the progress total.
-							printItemcount--;
+							printItemCount--;
 							continue;
 						}
 					}
@@ -212,11 +212,11 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 					// at a time and added to the group in print-layout order.
 					_Device.Read(new OperationContext() { Priority = Priorities.Low, OperationMode = _OperationMode == OperationMode.Offline ? uDPI.Common.OperationMode.Offline : uDPI.Common.OperationMode.Online }, itemsToRead, (DpiList<ReadResult> readResponse) => {
 
-						numOfItems++;
+						completedReads++;
 						// Progress is the share of completed reads against the remaining item
-						// count. For example, with 8 items and 2 skipped, printItemcount is 6, and
+						// count. For example, with 8 items and 2 skipped, printItemCount is 6, and
 						// the third completed read reports (3 / 6) * 100 = 50 percent.
-						short percent = (short)(((float)numOfItems / (float)printItemcount) * 100);
+						short percent = (short)(((float)completedReads / (float)printItemCount) * 100);
 						_ProgressCallBack(new ProgressInfo(percent));
 
 						var failedResult = null == readResponse ? null : readResponse.Find((ReadResult R) => {
@@ -295,9 +295,9 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 							}
 
 							documentVariable.Ranges = new Ranges();
-							var rang = new Range() { LowerRange = lowerRange, UpperRange = upperRange };
+							var range = new Range() { LowerRange = lowerRange, UpperRange = upperRange };
 							documentVariable.Ranges.Range = new List<Range>();
-							documentVariable.Ranges.Range.Add(rang);
+							documentVariable.Ranges.Range.Add(range);
 						}
 
 						// Variables are added inside the read callback, so a callback that returns
@@ -325,8 +325,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				// signals the event when it is not null.
 				_FormatterResetEvent = new AutoResetEvent(false);
 				_Device.FormatterManager.FormattersReadComplete += new uDPI.Delegates.FormattersReadCompleteDelegate(FormatterManager_OnAllFormattersReadComplete);
-				var opeatingMode = _OperationMode == OperationMode.Online?uDPI.Common.OperationMode.Online: uDPI.Common.OperationMode.Offline;
-				_Device.FormatterManager.SubscribeAll(opeatingMode);
+				var operationMode = _OperationMode == OperationMode.Online?uDPI.Common.OperationMode.Online: uDPI.Common.OperationMode.Offline;
+				_Device.FormatterManager.SubscribeAll(operationMode);
 
 				//Wait till FormatterManager is initialized
 				_FormatterResetEvent.WaitOne();
@@ -344,8 +344,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				// SubscribeAll is not lost.
 				_FeatureResetEvent = new AutoResetEvent(false);
 				_Device.FeatureManager.FeaturesReadComplete += new uDPI.Delegates.FeaturesReadCompleteDelegate(FeatureManager_OnAllFeaturesReadComplete);
-				var opeatingMode = _OperationMode == OperationMode.Online ? uDPI.Common.OperationMode.Online : uDPI.Common.OperationMode.Offline;
-				_Device.FeatureManager.SubscribeAll(opeatingMode);
+				var operationMode = _OperationMode == OperationMode.Online ? uDPI.Common.OperationMode.Online : uDPI.Common.OperationMode.Offline;
+				_Device.FeatureManager.SubscribeAll(operationMode);
 
 				//Wait till FeatureManager is initialized
 				_FeatureResetEvent.WaitOne();
@@ -458,9 +458,8 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				var cEnumDefn = _Device.FDADeviceConfiguration.GetEnumeration(variableDefinition.Enum) as ConditionalEnumerationDefinition;
 				if (null != cEnumDefn) {
 					foreach (EnumGroupDefinition enumGrpDef in cEnumDefn.Children) {
-						var grp = enumGrpDef as EnumGroupDefinition;
-						if (null != grp) {
-							var eItemDef = GetMatchingCondtnEnumItemValue(value, grp, variableDefinition);
+						if (null != enumGrpDef) {
+							var eItemDef = GetMatchingCondtnEnumItemValue(value, enumGrpDef, variableDefinition);
 							if (null != eItemDef) {
 								documentVariable.Display = _Device.ResourceProvider.GetString(eItemDef.Label);
 							}
@@ -605,24 +604,24 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 		/// defined or the unit is not found.
 		/// </summary>
 		private DpiList<ReadSpecifier> GetUnitVariable(VariableDefinition variableDefinition) {
-			var dd = new DpiList<ReadSpecifier>();
+			var unitReadSpecifiers = new DpiList<ReadSpecifier>();
 			if (null == variableDefinition || variableDefinition.Unit == null) {
-				return dd;
+				return unitReadSpecifiers;
 			}
 
 			var unitVarDefn = _Device.FDADeviceConfiguration.GetVariableDefinition(variableDefinition.Unit);
 			if (null != unitVarDefn && !(unitVarDefn is FixedUnitVariableDefinition)) {
 				if (unitVarDefn is SpecialUnitVariableDefinition) {
-					dd.Add(new ReadSpecifier( unitVarDefn.Name));
-					dd.Add(new ReadSpecifier(unitVarDefn.SpecialUnit));
+					unitReadSpecifiers.Add(new ReadSpecifier( unitVarDefn.Name));
+					unitReadSpecifiers.Add(new ReadSpecifier(unitVarDefn.SpecialUnit));
 				}
 				else if (unitVarDefn is PVUnitVariableDefinition) {
                    
                     foreach (GroupDefinition recordItem in unitVarDefn.Children) {
 						if (null != recordItem) {
-							recordItem.Children.ToList().ForEach((GI)=> {
-								if(null != GI) {
-									dd.Add(new ReadSpecifier(GI.Name));
+							recordItem.Children.ToList().ForEach((child)=> {
+								if(null != child) {
+									unitReadSpecifiers.Add(new ReadSpecifier(child.Name));
 								}
 							});
 						}
@@ -630,27 +629,27 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 
 				}
 				else {
-					dd.Add(new ReadSpecifier(unitVarDefn.Name));
+					unitReadSpecifiers.Add(new ReadSpecifier(unitVarDefn.Name));
 				}
 			}
-			return dd;
+			return unitReadSpecifiers;
 		}
 
 		/// <summary>
 		/// Returns null when no lower limit is defined, so no limit read is added.
 		/// </summary>
 		private ReadSpecifier GetLowerLimitVariable(VariableDefinition variableDefinition) {
-			ReadSpecifier ContextId = null;
+			ReadSpecifier lowerLimitSpecifier = null;
 
 			if (variableDefinition == null || string.IsNullOrEmpty(variableDefinition.LowerLimit)) {
 				_Logger.Info("JobPrintParameters :: GetLowerLimitVariable : Failed to get LowerLimit variable, VariableDefinition is null");
-				return ContextId;
+				return lowerLimitSpecifier;
 			}
 
-			ContextId = new ReadSpecifier(variableDefinition.LowerLimit);
+			lowerLimitSpecifier = new ReadSpecifier(variableDefinition.LowerLimit);
 
 
-			return ContextId;
+			return lowerLimitSpecifier;
 		}
 
 
@@ -658,16 +657,16 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 		/// Returns null when no upper limit is defined, so no limit read is added.
 		/// </summary>
 		private ReadSpecifier GetUpperLimitVariable(VariableDefinition variableDefinition) {
-			ReadSpecifier ContextId = null;
+			ReadSpecifier upperLimitSpecifier = null;
 
 			if (variableDefinition == null || string.IsNullOrEmpty(variableDefinition.UpperLimit)) {
 				_Logger.Info("JobPrintParameters :: GetUpperLimitVariable : Failed to get unit variable, VariableDefinition is null");
-				return ContextId;
+				return upperLimitSpecifier;
 			}
 
-			ContextId = new ReadSpecifier(variableDefinition.UpperLimit);
+			upperLimitSpecifier = new ReadSpecifier(variableDefinition.UpperLimit);
 
-			return ContextId;
+			return upperLimitSpecifier;
 		}
 
 		/// <summary>
@@ -729,11 +728,11 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 		/// <summary>
 		/// Disposes the object.
 		/// </summary>
-		/// <param name="isDisposed">[inout] Indicates whether the object has been disposed before or not</param>
-		protected override void Dispose(bool isDisposed) {
+		/// <param name="disposing">True when called from Dispose(), false from a finalizer</param>
+		protected override void Dispose(bool disposing) {
 			// Unhooks from the managers, closes the wait events and drops the callbacks and logger
 			// only on an explicit dispose.
-			if (isDisposed) {
+			if (disposing) {
 				if (null != _FormatterResetEvent) {
 					_FormatterResetEvent.Close();
 					_FormatterResetEvent = null;
@@ -757,7 +756,7 @@ namespace DeviceSDD58Series.DTMBO.Jobs {
 				_ErrorCallback = null;
 				_Logger = null;
 			}
-			base.Dispose(isDisposed);
+			base.Dispose(disposing);
 		}
 		#endregion
 	}
