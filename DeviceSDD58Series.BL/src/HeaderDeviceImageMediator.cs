@@ -14,7 +14,7 @@ namespace DeviceSDD58Series.BL
     /// </summary>
     internal class HeaderDeviceImageMediator : WidgetMediatorBase, IWidgetMediator
     {
-        public HeaderDeviceImageMediator(string name, IWidgetController deviceWidget, ILogger logger) : base(name, deviceWidget, logger)
+        public HeaderDeviceImageMediator(string name, IWidgetController widgetController, ILogger logger) : base(name, widgetController, logger)
         {
             _Log = logger;
             if (_WidgetController == null)
@@ -37,8 +37,8 @@ namespace DeviceSDD58Series.BL
         /// </summary>
         private void UpdateDTMHeaderImage()
         {
-            DpiList<ReadSpecifier> configRS = new DpiList<ReadSpecifier>();
-            configRS.Add(new ReadSpecifier("Model_data"));
+            DpiList<ReadSpecifier> readSpecifiers = new DpiList<ReadSpecifier>();
+            readSpecifiers.Add(new ReadSpecifier("Model_data"));
 
             if (_WidgetController == null)
             {
@@ -48,7 +48,7 @@ namespace DeviceSDD58Series.BL
 
             // The model is always read online, whatever mode the widget is in; the callback may
             // run after this method returns.
-            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Online }, configRS, delegate (DpiList<ReadResult> readResponse)
+            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Online }, readSpecifiers, delegate (DpiList<ReadResult> readResponse)
             {
                 // 'readResponse' is null when UI do not provide communication DLL or 'getReadValueResponse' callback method is not called
                 if (readResponse == null)

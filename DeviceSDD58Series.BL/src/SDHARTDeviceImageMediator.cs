@@ -14,7 +14,7 @@ namespace DeviceSDD58Series.BL
     /// </summary>
     internal class SDHARTDeviceImageMediator : WidgetMediatorBase, IWidgetMediator
     {
-        public SDHARTDeviceImageMediator(string name, IWidgetController configuration, ILogger logger) : base(name, configuration, logger)
+        public SDHARTDeviceImageMediator(string name, IWidgetController widgetController, ILogger logger) : base(name, widgetController, logger)
         {
         }
 
@@ -51,12 +51,12 @@ namespace DeviceSDD58Series.BL
                 return;
             }
 
-            DpiList<ReadSpecifier> configRS = new DpiList<ReadSpecifier>();
-            configRS.Add(new ReadSpecifier("Model_data"));
+            DpiList<ReadSpecifier> readSpecifiers = new DpiList<ReadSpecifier>();
+            readSpecifiers.Add(new ReadSpecifier("Model_data"));
 
             // This issues a second online read of Model_data after every read; its callback
             // updates the image later, not within OnPostReadAction.
-            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Online }, configRS, delegate (DpiList<ReadResult> readResponse)
+            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Online }, readSpecifiers, delegate (DpiList<ReadResult> readResponse)
             {
                 // 'readResponse' is null when UI do not provide communication DLL or 'getReadValueResponse' callback method is not called
                 if (readResponse == null)
