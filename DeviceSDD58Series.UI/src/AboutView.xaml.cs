@@ -138,9 +138,9 @@ namespace DeviceSDD58Series.UI
         /// <summary>
         /// Only a call with true clears the image source and the image field.
         /// </summary>
-        protected void Dispose(bool isDisposable)
+        protected void Dispose(bool disposing)
         {
-            if (isDisposable)
+            if (disposing)
             {
                 if (this.image != null)
                 {

@@ -75,7 +75,7 @@ namespace DeviceSDD58Series.UI
         /// <summary>
         /// Determines the mode of operation.
         /// </summary>
-        private OperationMode _OpreationMode;
+        private OperationMode _OperationMode;
         #endregion
 
         #region Public Interface
@@ -129,7 +129,7 @@ namespace DeviceSDD58Series.UI
                 return false;
             }
             //Mention initial operating mode has been over-ridden
-            _OpreationMode = (OperationMode)Enum.Parse(typeof(OperationMode), iMode.ToString());
+            _OperationMode = (OperationMode)Enum.Parse(typeof(OperationMode), iMode.ToString());
 
             //Set the Dtminfo     
             string dtmInfo = _DtmUIConnector.GetDtmInfo();
@@ -142,7 +142,7 @@ namespace DeviceSDD58Series.UI
             // model's load request.
             _DtmInfo = Serializer<DtmInfo>.Deserialize(dtmInfo);
             ///Initialize the UI device model.
-            _UIDeviceModel.OperationMode =  _OpreationMode;
+            _UIDeviceModel.OperationMode =  _OperationMode;
             // The callback receives the loaded view; a null view leaves the panel empty and _View
             // unset.
             IAsyncResult asyncResult = _UIDeviceModel.BeginLoadDeviceUI(
@@ -156,7 +156,7 @@ namespace DeviceSDD58Series.UI
                         return;
                     }
 
-                    this._View = view as IDeviceUIView;                    
+                    this._View = view;                    
                     _ElementHost = new DTMUIElementHost();
                     _ElementHost.Child = this._View as FrameworkElement;
                     _ElementHost.Dock = DockStyle.Fill;
@@ -185,10 +185,10 @@ namespace DeviceSDD58Series.UI
             // Only a view that Init actually hosted is asked to prepare for release.
             if (_ElementHost != null && _ElementHost.Child != null)
             {
-                IDeviceUIView prepareview = _ElementHost.Child as IDeviceUIView;
-                if (prepareview != null)
+                IDeviceUIView hostedView = _ElementHost.Child as IDeviceUIView;
+                if (hostedView != null)
                 {
-                    prepareview.PrepareToRelease();
+                    hostedView.PrepareToRelease();
                 }
             }             
 
@@ -220,7 +220,7 @@ namespace DeviceSDD58Series.UI
                 // cleared.
                 if (_View != null)
                 {
-                    (_View as IDisposable).Dispose();
+                    _View.Dispose();
                     _View = null;
                 }
                 _Log = null;

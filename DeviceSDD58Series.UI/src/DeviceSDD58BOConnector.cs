@@ -58,13 +58,13 @@ namespace DeviceSDD58Series.UI
 
                     break;
                 case EventTypes.OnLanguageChanged:
-                    int clientLoadAnguage = 1033;
+                    int languageId = 1033;
                     // TryParse overwrites the 1033 start value, but the model is called only when
                     // parsing succeeds. For example, "1031" passes 1031, while "de" makes no call
                     // and returns false.
-                    if (int.TryParse(eventArg, out clientLoadAnguage))
+                    if (int.TryParse(eventArg, out languageId))
                     {
-                        returnStatus = _UIDeviceModel.LanguageChanged(clientLoadAnguage);
+                        returnStatus = _UIDeviceModel.LanguageChanged(languageId);
                     }
                     break;
                 case EventTypes.OnDeviceConnect:

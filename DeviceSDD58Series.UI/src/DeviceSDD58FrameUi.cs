@@ -121,9 +121,9 @@ namespace DeviceSDD58Series.UI
         /// Cleanup here only drops references, so subscribers and the connector can be collected;
         /// the connector itself is not disposed.
         /// </summary>
-        protected virtual void Dispose(bool isDisposable)
+        protected virtual void Dispose(bool disposing)
         {
-            if (isDisposable)
+            if (disposing)
             {
                 _UDtmUIConnector = null;
                 _Log = null;
@@ -295,10 +295,10 @@ namespace DeviceSDD58Series.UI
             // Unlike the other overloads, this one reads the reply as an FDTUserMessageRoot
             // document and takes its ResultMessage. A reply that does not deserialize, or that
             // lacks the inner message, yields None.
-            FDTUserMessageRoot fDTUserMessageRoot = Serializer<FDTUserMessageRoot>.Deserialize(fdtUserMessageEventResponse);
-            if(fDTUserMessageRoot != null && fDTUserMessageRoot.FDTUserMessage != null)
+            FDTUserMessageRoot userMessageRoot = Serializer<FDTUserMessageRoot>.Deserialize(fdtUserMessageEventResponse);
+            if(userMessageRoot != null && userMessageRoot.FDTUserMessage != null)
             {
-                result = fDTUserMessageRoot.FDTUserMessage.ResultMessage;
+                result = userMessageRoot.FDTUserMessage.ResultMessage;
             }
             return result;
 
@@ -520,11 +520,11 @@ namespace DeviceSDD58Series.UI
             // The out value is null before any work starts, so every early return leaves
             // readResults null.
             readResults = null;
-            string datatoRead = Serializer<DpiList<ReadSpecifier>>.Serialize(itemsToRead);
+            string dataToRead = Serializer<DpiList<ReadSpecifier>>.Serialize(itemsToRead);
             string operationContext = Serializer<OperationContext>.Serialize(context);
             // Both serialized strings must be non-empty and the connector present; otherwise the
             // call is logged and the device is never contacted.
-            if (string.IsNullOrEmpty(datatoRead) || string.IsNullOrEmpty(operationContext) || _UDtmUIConnector == null)
+            if (string.IsNullOrEmpty(dataToRead) || string.IsNullOrEmpty(operationContext) || _UDtmUIConnector == null)
             {
                 _Log?.Error("DeviceDtmSDD58FrameUi::Read: Serialization Failed, IUDtmUIConnector or dataList and operationContext pointers are NULL, Returning Bad StatusCode");
                 return;
@@ -533,8 +533,8 @@ namespace DeviceSDD58Series.UI
             string readData = string.Empty;
             // The connector fills readData through the ref argument; if it leaves the string
             // empty, the deserialized list is null and the failure branch below is taken.
-            _UDtmUIConnector.Read(operationContext, datatoRead, ref readData);
-            DpiList<ReadResult> listResult = (Serializer<DpiList<ReadResult>>.Deserialize(readData)) as DpiList<ReadResult>;
+            _UDtmUIConnector.Read(operationContext, dataToRead, ref readData);
+            DpiList<ReadResult> listResult = Serializer<DpiList<ReadResult>>.Deserialize(readData);
             // A non-null list is returned as it is, including an empty list; per-item status is
             // left for the caller to inspect.
             if (listResult != null)
@@ -558,16 +558,16 @@ namespace DeviceSDD58Series.UI
         {
             resultCollection = null;
             string operationContext = Serializer<OperationContext>.Serialize(context);
-            string datatoWrite = Serializer<DpiList<WriteSpecifier>>.Serialize(itemsToWrite);
+            string dataToWrite = Serializer<DpiList<WriteSpecifier>>.Serialize(itemsToWrite);
             // Write fails quietly on serialization errors or a missing connector, returning a null
             // collection without a log entry, unlike Read.
-            if (string.IsNullOrEmpty(operationContext) || string.IsNullOrEmpty(datatoWrite)) return;
+            if (string.IsNullOrEmpty(operationContext) || string.IsNullOrEmpty(dataToWrite)) return;
             string writeData = string.Empty;
             if (_UDtmUIConnector == null) return;
-            _UDtmUIConnector?.Write(operationContext, datatoWrite, ref writeData);
+            _UDtmUIConnector?.Write(operationContext, dataToWrite, ref writeData);
             // The reply text is filled through the ref argument. Only a successful deserialization
             // sets resultCollection; otherwise it stays null and the failure is logged.
-            DpiList<WriteResult> listResult = (Serializer<DpiList<WriteResult>>.Deserialize(writeData)) as DpiList<WriteResult>;
+            DpiList<WriteResult> listResult = Serializer<DpiList<WriteResult>>.Deserialize(writeData);
             if (listResult != null)
             {
                 resultCollection = listResult;
