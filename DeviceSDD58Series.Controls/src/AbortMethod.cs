@@ -20,17 +20,17 @@ namespace DeviceSDD58Series.Controls
             _log = log;
         }
 
-        public void ExecuteAbortMethod(object method, string methodName, AbortMethodCallback resultCallback)
+        public void ExecuteAbortMethod(object target, string methodName, AbortMethodCallback resultCallback)
         {
             // The lookup uses the object's runtime type and finds only public methods; Invoke
             // passes no arguments, so the method must take none.
-            var abortMethodInfo = method.GetType().GetMethod(methodName);
+            var abortMethodInfo = target.GetType().GetMethod(methodName);
             if (abortMethodInfo == null)
             {
                 this._log.Error(string.Format("AbortMethod::ExecuteAbortMethod:Failed to execute {0} method, unable to retrieve from DTM BL", methodName), LogType.ApplicationDERIVED);
                 return;
             }
-            var response = abortMethodInfo.Invoke(method, null) as IAsyncResult;
+            var response = abortMethodInfo.Invoke(target, null) as IAsyncResult;
             if (response != null)
             {
                 if (response.AsyncWaitHandle != null)
@@ -56,8 +56,8 @@ namespace DeviceSDD58Series.Controls
         /// <summary>
         /// Dispose of all of the contained Items
         /// </summary>
-        /// <param name="isDisposable"></param>
-        protected virtual void Dispose(bool isDisposable)
+        /// <param name="disposing"></param>
+        protected virtual void Dispose(bool disposing)
         {
         }
         #endregion

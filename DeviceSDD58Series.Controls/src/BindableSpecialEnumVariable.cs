@@ -43,14 +43,14 @@ namespace DeviceSDD58Series.Controls
             {
                 DpiList<ReadSpecifier> itemsToRead = new DpiList<ReadSpecifier>();
                 itemsToRead.Add(new ReadSpecifier(_enumerationDefinition.RememberableItem));
-                _device.Read(new OperationContext() { Priority = Priorities.High, OperationMode = _operationMode }, itemsToRead, (DeviceReadCallback)((readResponse) =>
+                _device.Read(new OperationContext() { Priority = Priorities.High, OperationMode = _operationMode }, itemsToRead, (readResponse) =>
                 {
                     if (readResponse != null)
                     {
                         ReadResult rResult = readResponse.FirstOrDefault();
                         if (rResult != null)
                         {
-                            rememberableItemValue = rResult.GetValue() as object;
+                            rememberableItemValue = rResult.GetValue();
                         }
                     }
                             // Runs in the read callback, which may be on another thread than the
@@ -67,20 +67,20 @@ namespace DeviceSDD58Series.Controls
                                             {
                                             // unitValue is assigned here because the nested
                                             // callback captures it.
-                                            unitValue = (object)enumItemDef.Value;
+                                            unitValue = enumItemDef.Value;
                                             if (unitValue == null)
                                                 { throw new ArgumentNullException("unitValue"); }
                                             SetUnitValue(_definition.DataType, enumItemDef.Value, out unitValue);
                                             if (!string.IsNullOrEmpty(enumItemDef.SpecialEnumName))
                                             {
-                                                //Here we are appending the special name with the sparammeter for read command. This helps reducing additional read call for special name.
+                                                //Here we are appending the special name with the parameter for read command. This helps reducing additional read call for special name.
                                                 itemsToRead.Add(new ReadSpecifier(enumItemDef.SpecialEnumName));
                                                 // A separate list that records which items take
                                                 // their text from the device.
                                                 specialNames.Add(new ReadSpecifier(enumItemDef.SpecialEnumName));
                                             //Reading Special enum name separately.
                                             //Ex : drumserial.
-                                                _device.Read(new OperationContext() { OperationMode = _operationMode }, new DpiList<ReadSpecifier>(itemsToRead), (DeviceReadCallback)((readCompleted) =>
+                                                _device.Read(new OperationContext() { OperationMode = _operationMode }, new DpiList<ReadSpecifier>(itemsToRead), (readCompleted) =>
                                                 {
                                                     if ((_device != null) && (readCompleted != null))
                                                     {
@@ -100,19 +100,19 @@ namespace DeviceSDD58Series.Controls
                                                             }
                                                             if (readResponse != null)
                                                             {
-                                                            var specialName = readCompleted.Find(r => r.Name.Equals(enumDef.SpecialEnumName));
-                                                                if (specialName != null)
+                                                            var specialNameResult = readCompleted.Find(r => r.Name.Equals(enumDef.SpecialEnumName));
+                                                                if (specialNameResult != null)
                                                                 {
-                                                                    var serialName = specialName.GetValue() as object;
-                                                                    var enumItemName = readCompleted.Find(r => r.Name.Equals(enumDef.Name));
-                                                                    if ((enumItemName == null) || (enumItemName.GetValue() == null))
+                                                                    var specialNameValue = specialNameResult.GetValue();
+                                                                    var enumItemResult = readCompleted.Find(r => r.Name.Equals(enumDef.Name));
+                                                                    if ((enumItemResult == null) || (enumItemResult.GetValue() == null))
                                                                     {
                                                                         _Log.Error("BindableSpecialEnumVariable::RefreshEnumItems:Read Response Resultcollection value is Null", LogType.FileOnly);
                                                                         return;
                                                                     }
-                                                                    if (serialName != null)
+                                                                    if (specialNameValue != null)
                                                                     {
-                                                                        itemText = serialName.ToString();
+                                                                        itemText = specialNameValue.ToString();
                                                                         if (!string.IsNullOrEmpty(enumDef.PrefixLabel))
                                                                         {
                                                                             // Unlike the base class, the prefix here is used as
@@ -127,7 +127,7 @@ namespace DeviceSDD58Series.Controls
                                                             }
                                                         }
                                                     }
-                                                }), null, null);
+                                                }, null, null);
                                             }
                                             else
                                             {
@@ -159,17 +159,17 @@ namespace DeviceSDD58Series.Controls
 
                         // Writes back the value read for the remembered item, converted to that
                         // variable's declared data type.
-                        DataValue dataWritevalue = DataValue.GetDataValue(DPIUtility.GetDataType(writeDef.DataType), rememberableItemValue);
+                        DataValue writeValue = DataValue.GetDataValue(DPIUtility.GetDataType(writeDef.DataType), rememberableItemValue);
 
-                        writeList.Add(new WriteSpecifier(_enumerationDefinition.RememberableItem, dataWritevalue));
+                        writeList.Add(new WriteSpecifier(_enumerationDefinition.RememberableItem, writeValue));
                         // The write result is ignored.
-                        _device.Write(new OperationContext() { OperationMode = _operationMode }, writeList, (DeviceWriteCallback)((writeResponse) =>
+                        _device.Write(new OperationContext() { OperationMode = _operationMode }, writeList, (writeResponse) =>
                         {
-                        }), null, null);
+                        }, null, null);
 
                     }
                             }
-                }), null, null);
+                }, null, null);
             }
 
             // Checked right away, before the asynchronous reads have added any items.

@@ -504,14 +504,14 @@ namespace DeviceSDD58Series.Controls
                             {
                                 if (element is ValidatorDefinition)
                                 {
-                                    ValidatorDefinition v = element as ValidatorDefinition;
-                                    if (string.IsNullOrEmpty(v.ErrorDescription))
+                                    ValidatorDefinition validator = element as ValidatorDefinition;
+                                    if (string.IsNullOrEmpty(validator.ErrorDescription))
                                     {
                                         statusText = ResourceProvider.GetString("res_Warning");
                                     }
                                     else
                                     {
-                                        statusText = ResourceProvider.GetString(v.ErrorDescription);
+                                        statusText = ResourceProvider.GetString(validator.ErrorDescription);
                                         break;
                                     }
                                 }

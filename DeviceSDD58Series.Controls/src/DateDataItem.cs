@@ -67,24 +67,24 @@ namespace DeviceSDD58Series.Controls
             }
             else
             {
-                double data;
-                if (double.TryParse(Value.ToString(), out data))
+                double seconds;
+                if (double.TryParse(Value.ToString(), out seconds))
                 {
-                    TimeSpan ts = TimeSpan.FromSeconds(data);
+                    TimeSpan ts = TimeSpan.FromSeconds(seconds);
                     int _count = 0;
                     int.TryParse(Value.ToString(), out _count);
 
                     // A zero value sets "None", but this is overwritten below when a display
                     // format is set.
-                    if (data == 0) _text = "None";
-                    DateTime dtt = new DateTime(1996, 1, 1) + ts;
+                    if (seconds == 0) _text = "None";
+                    DateTime date = new DateTime(1996, 1, 1) + ts;
                     // With no display format, a nonzero value is shown as date only.
                     if (string.IsNullOrEmpty(_Format))
                     {
-                        if (data != 0) _text = dtt.Date.ToString("d", CultureInfo.CurrentCulture);
+                        if (seconds != 0) _text = date.Date.ToString("d", CultureInfo.CurrentCulture);
                         return;
                     }
-                    _text = string.Format(_Format, dtt);
+                    _text = string.Format(_Format, date);
                 }
             }
         }
