@@ -201,10 +201,10 @@ namespace DeviceSDD58Series.Controls
             ViewModel.IsEnabled = state;
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
-                foreach (TabControlWidget widgetSetTemplate in ViewModel.WidgetSetLauncherMap)
+                foreach (TabControlWidget tabControlWidget in ViewModel.WidgetSetLauncherMap)
                 {
-                    if (widgetSetTemplate != null)
-                        widgetSetTemplate.SetControlState(state);
+                    if (tabControlWidget != null)
+                        tabControlWidget.SetControlState(state);
                 }
 
                 if (_Device != null && _Device.WidgetCollection != null)
@@ -409,14 +409,14 @@ namespace DeviceSDD58Series.Controls
             // always passes here.
             _CheckNavigation = false;
 
-            TabControl tabControlValue = e.Source as TabControl;
-            if (tabControlValue != null)
+            TabControl tabControl = e.Source as TabControl;
+            if (tabControl != null)
             {
-                if (tabControlValue.SelectedContent != null)
+                if (tabControl.SelectedContent != null)
                 {
                     if (ViewModel != null && !_CheckNavigation)
                     {
-                        MenuDefinitionData selectedData = tabControlValue.SelectedContent as MenuDefinitionData;
+                        MenuDefinitionData selectedData = tabControl.SelectedContent as MenuDefinitionData;
                         if (selectedData != null)
                         {
                             selectedData.IsMenuItem = true;
@@ -448,15 +448,15 @@ namespace DeviceSDD58Series.Controls
 
         private void OnNavigatorBarSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            TabControl tabControlValue = e.Source as TabControl;
-            if (tabControlValue != null)
+            TabControl tabControl = e.Source as TabControl;
+            if (tabControl != null)
             {
                
-                if (tabControlValue.SelectedContent != null)
+                if (tabControl.SelectedContent != null)
                 {
                     if (ViewModel != null && !_CheckNavigation)
                     {
-                        MenuDefinitionData selectedData = tabControlValue.SelectedContent as MenuDefinitionData;
+                        MenuDefinitionData selectedData = tabControl.SelectedContent as MenuDefinitionData;
                         if (selectedData != null)
                         {
                             selectedData.IsMenuItem = false;
@@ -497,15 +497,15 @@ namespace DeviceSDD58Series.Controls
                 if (childTreeItem != null && childTreeItem.Items.Count>0)
                 {
                     
-                    foreach(object grandChildTreeItem in childTreeItem.Items)
+                    foreach(object grandChildItem in childTreeItem.Items)
                     {
-                        TreeViewItem grandChildItem = childTreeItem.ItemContainerGenerator.ContainerFromItem(grandChildTreeItem) as TreeViewItem;
-                        if (grandChildItem != null && (grandChildTreeItem as MenuDefinitionData).IsFirstInGroup)
+                        TreeViewItem grandChildTreeItem = childTreeItem.ItemContainerGenerator.ContainerFromItem(grandChildItem) as TreeViewItem;
+                        if (grandChildTreeItem != null && (grandChildItem as MenuDefinitionData).IsFirstInGroup)
                         {
-                            grandChildItem.IsSelected = true;
+                            grandChildTreeItem.IsSelected = true;
                             // The first-in-group item of every child group is selected and opened,
                             // so the last one found ends up shown.
-                            _MenuSelected.Invoke(grandChildTreeItem as MenuDefinitionData);
+                            _MenuSelected.Invoke(grandChildItem as MenuDefinitionData);
                             
                         }
 
@@ -524,9 +524,9 @@ namespace DeviceSDD58Series.Controls
             Dispose(true);
         }
 
-        void Dispose(bool disposable)
+        void Dispose(bool disposing)
         {
-            if (disposable)
+            if (disposing)
             {
                 if (navigatorBar != null)
                 { 

@@ -31,13 +31,13 @@ namespace DeviceSDD58Series.Controls
          /// Holds the current MethodOverlay. ShowMethodOverlay sets it, and
          /// OnCloseMethodOverlayClicked replaces or clears it.
          /// </summary>
-         object _SelectedPopupLanucher;
+         object _SelectedMethodOverlay;
          object _TreeSelectedItem;
          /// <summary>
          /// Holds the current Overlay popup. ShowOverlay sets it, and OnOverlayClosed replaces it
          /// with the next stack entry or clears it.
          /// </summary>
-         object _SelectedMethodLanucher;
+         object _SelectedOverlay;
          object _SelectedLauncher;
          object _HeaderContent;
          /// <summary>
@@ -49,7 +49,7 @@ namespace DeviceSDD58Series.Controls
          /// Set to false only while a method overlay is shown, and reset to true on every method
          /// overlay close.
          /// </summary>
-         bool _OvelayEnable = true;
+         bool _OverlayEnable = true;
          public bool _ApplyEnable;
          public bool _ApplyAllEnable;
          int _TabSelectedIndex;
@@ -114,23 +114,23 @@ namespace DeviceSDD58Series.Controls
             }
         }
 
-        public object SelectedMethodLanucher
+        public object SelectedOverlay
         {
-            get { return _SelectedMethodLanucher; }
+            get { return _SelectedOverlay; }
             set
             {
-                _SelectedMethodLanucher = value;
-                OnPropertyChanged("SelectedMethodLanucher");
+                _SelectedOverlay = value;
+                OnPropertyChanged("SelectedOverlay");
             }
         }
 
-        public object SelectedPopupLanucher
+        public object SelectedMethodOverlay
         {
-            get { return _SelectedPopupLanucher; }
+            get { return _SelectedMethodOverlay; }
             set
             {
-                _SelectedPopupLanucher = value;
-                OnPropertyChanged("SelectedPopupLanucher");
+                _SelectedMethodOverlay = value;
+                OnPropertyChanged("SelectedMethodOverlay");
             }
         }
 
@@ -185,10 +185,10 @@ namespace DeviceSDD58Series.Controls
             set { _IsEnabled = value; }
         }
 
-        public bool OvelayEnable
+        public bool OverlayEnable
         {
-            get { return _OvelayEnable; }
-            set { _OvelayEnable = value; }
+            get { return _OverlayEnable; }
+            set { _OverlayEnable = value; }
         }
 
         public bool ApplyEnable
@@ -268,13 +268,13 @@ namespace DeviceSDD58Series.Controls
             // resolves labels and icons through them.
             _Log = logger;
             _MenuList = new MenuDefinitionData();
-            _Device = device as IClientDevice;
-            _ResourceProvider = (device as IDeviceBase).ResourceProvider;
+            _Device = device;
+            _ResourceProvider = device.ResourceProvider;
             _Mode = menuGroup.Mode;
-            _Package = (device as IDeviceBase).Package;
+            _Package = device.Package;
             // Fills the root node with the configured menu tree. An element that is not a
             // MenuItemDefinition makes the cast inside throw, so construction fails.
-            AddSubElements(_MenuList, (menuGroup as IConfigurationElement).Children);
+            AddSubElements(_MenuList, menuGroup.Children);
             // Reads the device's resource provider directly, so the device must expose one at
             // construction time.
             ApplyLabels();
@@ -287,7 +287,7 @@ namespace DeviceSDD58Series.Controls
             _Device.FrameUi.ShowPopup += ShowOverlay;
             _Device.FrameUi.ShowMethod += ShowMethodOverlay;
 
-            (device as IDeviceBase).ResourceProvider.LanguageChanged += OnLanguageChanged;
+            device.ResourceProvider.LanguageChanged += OnLanguageChanged;
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace DeviceSDD58Series.Controls
             header.Device = _Device;
 
             //Loads the Ac header widget if the device is Ac, else loads the dc header widget.
-            if ((_Device as IDeviceBase).DeviceDefinition.Name == DeviceSd58Series.HartAcDevice)
+            if (_Device.DeviceDefinition.Name == DeviceSd58Series.HartAcDevice)
             {
                 header.Launch("HeaderWidgetAC", _Mode);
             }
@@ -323,7 +323,7 @@ namespace DeviceSDD58Series.Controls
                 // not added again here.
                 if (_WidgetSetLauncherMap != null && _WidgetSetLauncherMap.Contains(selectedMenu.Name))
                 {
-                    widget = (this._WidgetSetLauncherMap[selectedMenu.Name] as TabControlWidget);
+                    widget = this._WidgetSetLauncherMap[selectedMenu.Name];
                     widget.Initialize();
                     widget.RefreshTabItems();
                 }
@@ -370,7 +370,7 @@ namespace DeviceSDD58Series.Controls
             _Overlay = new Overlay(_Device, _Log);
             _Overlay.Launch(popupName, _Mode);
             _Overlay.CloseOverlayClicked += OnOverlayClosed;
-            SelectedMethodLanucher = _Overlay;
+            SelectedOverlay = _Overlay;
             // Pushing and disabling the device view go together; OnOverlayClosed undoes both.
             _WidgetStack.Push(_Overlay);
             DeviceViewEnabled = false;
@@ -387,11 +387,11 @@ namespace DeviceSDD58Series.Controls
             _MethodOverlay = new MethodOverlay(_Device, _Log);
             _MethodOverlay.LaunchMethodWidget(methodPopupName, _Mode);
             _MethodOverlay.CloseMethodOverlayClicked += OnCloseMethodOverlayClicked;
-            SelectedPopupLanucher = _MethodOverlay;
+            SelectedMethodOverlay = _MethodOverlay;
             _WidgetStack.Push(_MethodOverlay);
             // A method overlay blocks both the device view and any popup overlay beneath it until
             // it is closed.
-            DeviceViewEnabled = OvelayEnable = false;
+            DeviceViewEnabled = OverlayEnable = false;
         }
 
         /// <summary>
@@ -436,11 +436,11 @@ namespace DeviceSDD58Series.Controls
             BitmapImage imageSource = null;
             // The stream is disposed at the end of the using block; Freeze makes the bitmap
             // read-only so it can be used from other threads.
-            using (Stream mystream = _Package.GetFileStream(fileName))
+            using (Stream stream = _Package.GetFileStream(fileName))
             {
                 // If the package has no such file, the method returns null and the caller decides
                 // what to log.
-                if (mystream == null)
+                if (stream == null)
                 {
                     _Log.Error(string.Format("DeviceViewModel::GetImageSource:Failed to load Image Source. Unable to get stream object for the resource {0}", fileName), LogType.Source);
                     return null;
@@ -448,10 +448,10 @@ namespace DeviceSDD58Series.Controls
                 imageSource = new BitmapImage();
                 imageSource.BeginInit();
                 imageSource.CacheOption = BitmapCacheOption.OnLoad;
-                imageSource.StreamSource = mystream;
+                imageSource.StreamSource = stream;
                 imageSource.EndInit();
                 imageSource.Freeze();
-                mystream.Close();
+                stream.Close();
             }
             return imageSource;
         }
@@ -490,12 +490,11 @@ namespace DeviceSDD58Series.Controls
                     }
                 }
 
-                MenuItemDefinition menuDef = menuDefinition as MenuItemDefinition;
-                if (menuDef != null)
-                    if (menuDef.TypeOf != "Menu")
+                if (menuDefinition != null)
+                    if (menuDefinition.TypeOf != "Menu")
                     {
-                        menuItem.IsLauncher = menuDef.IsLauncher;
-                        menuItem.IsFirstInGroup = menuDef.IsFirstInGroup;
+                        menuItem.IsLauncher = menuDefinition.IsLauncher;
+                        menuItem.IsFirstInGroup = menuDefinition.IsFirstInGroup;
                         menuItem.IsMenuItem = true;
                     }
 
@@ -623,15 +622,14 @@ namespace DeviceSDD58Series.Controls
             if (_SelectedLauncher == null)
                 return;
             TabControlWidget tabControlWidget = _SelectedLauncher as TabControlWidget;
-            if ((tabControlWidget == null || tabControlWidget.Widgets == null ) || ((tabControlWidget.Widgets as List<IWidget>).Count <= 1))
+            if ((tabControlWidget == null || tabControlWidget.Widgets == null ) || (tabControlWidget.Widgets.Count <= 1))
                 return;
             IWidget widget = (_SelectedLauncher as TabControlWidget).ActiveWidget;
             if (widget == null)
                 return;
             // First throws InvalidOperationException if the active widget is not in the Widgets
             // list.
-            int selectedIndex = ((tabControlWidget.Widgets as List<IWidget>).Select((item, index) => new { Item = item, Index = index }).First(i => i.Item == widget)).Index;
-            _TabSelectedIndex = selectedIndex;
+            _TabSelectedIndex = (tabControlWidget.Widgets.Select((item, index) => new { Item = item, Index = index }).First(i => i.Item == widget)).Index;
         }
 
         /// <summary>
@@ -657,32 +655,32 @@ namespace DeviceSDD58Series.Controls
         /// </summary>
         private void OnOverlayClosed(object sender)
         {
-            if (SelectedMethodLanucher != null)
-                (SelectedMethodLanucher as Overlay).Dispose();
+            if (SelectedOverlay != null)
+                (SelectedOverlay as Overlay).Dispose();
 
             if (_WidgetStack != null && _WidgetStack.Count > 0)
                 _WidgetStack.Pop();
             if (_WidgetStack.Count == 0)
             {
-                SelectedMethodLanucher = null;
+                SelectedOverlay = null;
                 DeviceViewEnabled = true;
             }
             else
             {
-                SelectedMethodLanucher = _WidgetStack.OfType<Overlay>().FirstOrDefault();
+                SelectedOverlay = _WidgetStack.OfType<Overlay>().FirstOrDefault();
                 if (_WidgetStack.Peek() is MethodOverlay)
-                    SelectedPopupLanucher = _WidgetStack.Peek();
+                    SelectedMethodOverlay = _WidgetStack.Peek();
             }
 
             // After the stack bookkeeping, focus returns to the remaining overlay's active widget
             // if there is one, otherwise to the active tab of the main launcher.
             if (SelectedLauncher == null)
                 return;
-            if (SelectedMethodLanucher != null && SelectedMethodLanucher is Overlay &&
-                (SelectedMethodLanucher as Overlay).SelectedLauncher != null && (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget != null &&
-                (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget.Controller != null)
+            if (SelectedOverlay != null && SelectedOverlay is Overlay &&
+                (SelectedOverlay as Overlay).SelectedLauncher != null && (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget != null &&
+                (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget.Controller != null)
             {
-                (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget.Controller.Activate();
+                (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget.Controller.Activate();
             }
             else if (SelectedLauncher is TabControlWidget && (SelectedLauncher as TabControlWidget).ActiveWidget != null &&
                 (SelectedLauncher as TabControlWidget).ActiveWidget.Controller != null)
@@ -693,40 +691,40 @@ namespace DeviceSDD58Series.Controls
 
         /// <summary>
         /// Closes the top method overlay. A remaining Overlay on the stack counts as "no method
-        /// overlay", so the popup launcher is cleared in that case, and the device view stays
+        /// overlay", so the method overlay is cleared in that case, and the device view stays
         /// disabled while the Overlay is open.
         /// </summary>
         private void OnCloseMethodOverlayClicked(object sender)
         {
-            if (SelectedPopupLanucher != null)
-                (SelectedPopupLanucher as MethodOverlay).Dispose();
+            if (SelectedMethodOverlay != null)
+                (SelectedMethodOverlay as MethodOverlay).Dispose();
 
             if (_WidgetStack != null && _WidgetStack.Count > 0)
                 _WidgetStack.Pop();
 
             if (_WidgetStack.Count == 0 || _WidgetStack.Peek() is Overlay)
             {
-                SelectedPopupLanucher = null;
+                SelectedMethodOverlay = null;
                 DeviceViewEnabled = _WidgetStack.Count == 0;
             }
             else            
-                SelectedPopupLanucher = _WidgetStack.Peek();
+                SelectedMethodOverlay = _WidgetStack.Peek();
 
-            //In Case of nested methods, it keeps method launcher alive and kills method popup launcher.
-            if(SelectedMethodLanucher == null)
+            //In Case of nested methods, it keeps the popup overlay alive and clears the method overlay.
+            if(SelectedOverlay == null)
             {
                 DeviceViewEnabled = true;
             }
             // Closing any method overlay re-enables overlays, whatever remains on the stack.
-            OvelayEnable = true;
+            OverlayEnable = true;
             if (SelectedLauncher == null)
                 return;
 
-            if (SelectedMethodLanucher != null && SelectedMethodLanucher is Overlay &&
-                (SelectedMethodLanucher as Overlay).SelectedLauncher != null && (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget != null &&
-                (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget.Controller != null)
+            if (SelectedOverlay != null && SelectedOverlay is Overlay &&
+                (SelectedOverlay as Overlay).SelectedLauncher != null && (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget != null &&
+                (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget.Controller != null)
             {
-                (SelectedMethodLanucher as Overlay).SelectedLauncher.ActiveWidget.Controller.Activate();
+                (SelectedOverlay as Overlay).SelectedLauncher.ActiveWidget.Controller.Activate();
             }
             else if (SelectedLauncher is TabControlWidget && (SelectedLauncher as TabControlWidget).ActiveWidget != null &&
                 (SelectedLauncher as TabControlWidget).ActiveWidget.Controller != null)
@@ -748,14 +746,13 @@ namespace DeviceSDD58Series.Controls
                 return;
             }
 
-            List<IWidget> lstWidgets = (_SelectedLauncher as TabControlWidget).Widgets;
+            List<IWidget> widgets = (_SelectedLauncher as TabControlWidget).Widgets;
             StringBuilder invalidWidgetItems = null;
-            if (IsInvalidHotItemsExist(lstWidgets, out invalidWidgetItems))
+            if (IsInvalidHotItemsExist(widgets, out invalidWidgetItems))
             {
-                string invalidWidgets = invalidWidgetItems.ToString();
-                ShowInvalidItems(invalidWidgets);
+                ShowInvalidItems(invalidWidgetItems.ToString());
             }
-            foreach (IWidget widget in lstWidgets)
+            foreach (IWidget widget in widgets)
             {
                 if (widget != null && widget.IsDirty)
                 {
@@ -776,17 +773,16 @@ namespace DeviceSDD58Series.Controls
                 _Log.Error("DeviceView :: WriteActiveWidgetItems : ViewModel Or ViewModel.SelectedLauncher is Null.", LogType.Source);
                 return;
             }
-            List<IWidget> listActiveWidets = new List<IWidget>();
+            List<IWidget> activeWidgets = new List<IWidget>();
             IWidget widget = (_SelectedLauncher as TabControlWidget).ActiveWidget;
-            listActiveWidets.Add(widget);
+            activeWidgets.Add(widget);
 
             if (widget != null)
             {
                 StringBuilder invalidWidgetItems = null;
-                if (IsInvalidHotItemsExist(listActiveWidets, out invalidWidgetItems))
+                if (IsInvalidHotItemsExist(activeWidgets, out invalidWidgetItems))
                 {
-                    string invalidWidgetItemsStr = invalidWidgetItems.ToString();
-                    ShowInvalidItems(invalidWidgetItemsStr);
+                    ShowInvalidItems(invalidWidgetItems.ToString());
                 }
 
                 WriteWidget(widget);
@@ -845,12 +841,12 @@ namespace DeviceSDD58Series.Controls
                             // three items are hot and two are written, one stays hot and keeps its
                             // invalid flag.
                             dtmWidget.Controller.ClearHotItems(writeResponse);
-                            List<string> arrWrittenObjectNames = writeResponse.Select(W => W.Name).ToList();
-                            if (dtmWidget.Controller.BindableItemCollection != null && arrWrittenObjectNames != null)
+                            List<string> writtenItemNames = writeResponse.Select(result => result.Name).ToList();
+                            if (dtmWidget.Controller.BindableItemCollection != null && writtenItemNames != null)
                             {
                                 foreach (IDataItem item in dtmWidget.Controller.BindableItemCollection)
                                 {
-                                    if((item != null) && (item.IsInvalidData) && (arrWrittenObjectNames.Contains(item.Name)))
+                                    if((item != null) && (item.IsInvalidData) && (writtenItemNames.Contains(item.Name)))
                                     {
                                         item.IsInvalidData = false;
                                     }

@@ -246,8 +246,7 @@ namespace DeviceSDD58Series.Controls
             if (invalidItemsExist)
             {
                 // If there are any invalid items, show validation error messagebox
-                string invalidMsg = invalidItems.ToString();
-                ShowInvalidItems(invalidMsg);
+                ShowInvalidItems(invalidItems.ToString());
             }
 
             // Null entries are logged and skipped, so the other widgets are still written.
@@ -292,8 +291,7 @@ namespace DeviceSDD58Series.Controls
             if (IsInvalidHotItemsExist(activeWidgets, out invalidItems))
             {
                 // If there are any invalid items, show validation error messagebox
-                string invalidMsg = invalidItems.ToString();
-                ShowInvalidItems(invalidMsg);
+                ShowInvalidItems(invalidItems.ToString());
             }
 
             WriteWidgetItem(_SelectedLauncher.ActiveWidget);
