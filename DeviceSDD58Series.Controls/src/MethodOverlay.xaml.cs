@@ -152,11 +152,11 @@ namespace DeviceSDD58Series.Controls
             GC.WaitForFullGCComplete();
         }
 
-        private void Dispose(bool isDisposable)
+        private void Dispose(bool disposing)
         {
             // A false argument does nothing, because this class holds no unmanaged resources of
             // its own.
-            if (!isDisposable) return;
+            if (!disposing) return;
 
             if (this.popupContent.Content is MethodWidget)
             {

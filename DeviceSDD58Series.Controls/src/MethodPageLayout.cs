@@ -155,9 +155,9 @@ namespace DeviceSDD58Series.Controls
         {
             this.Dispose(true);
         }
-        void Dispose(bool disposable)
+        void Dispose(bool disposing)
         {
-            if (disposable)
+            if (disposing)
             {
                 // Only a Content that implements IControl is disposed; anything else placed there
                 // is left alone.

@@ -53,10 +53,10 @@ namespace DeviceSDD58Series.Controls
         /// <summary>
         /// Dispose of all of the contained Items
         /// </summary>
-        /// <param name="disposable"></param>
-        void Dispose(bool disposable)
+        /// <param name="disposing"></param>
+        void Dispose(bool disposing)
         {
-            if(disposable)
+            if(disposing)
             {
                 // The page is disposed once and then set to null, so a second Dispose call skips
                 // it.
@@ -69,11 +69,11 @@ namespace DeviceSDD58Series.Controls
                 {
                     // Only views that implement IControl are disposed; other UI elements are left
                     // as they are.
-                    IControl CV = _View as IControl;
-                    if (CV != null)
+                    IControl viewControl = _View as IControl;
+                    if (viewControl != null)
                     {
-                        CV.Dispose();
-                        CV = null;
+                        viewControl.Dispose();
+                        viewControl = null;
                     }
                 }
                 PageLayoutDefinition = null;

@@ -240,14 +240,14 @@ namespace DeviceSDD58Series.Controls
 
                     if (waveOptionSetDefinition != null && waveOptionSetDefinition.Height != -1)
                     {
-                        this.Height = (double)waveOptionSetDefinition.Height;
+                        this.Height = waveOptionSetDefinition.Height;
                     }
 
                     // These nested children are cast without a null check, so a null entry throws.
-                    foreach (uDPI.Configuration.IConfigurationElement child1 in childControlDefinition.Children)
+                    foreach (uDPI.Configuration.IConfigurationElement nestedChild in childControlDefinition.Children)
                     {
-                        uDPI.Common.ControlDefinition childControlDefinition1 = (uDPI.Common.ControlDefinition)child1;
-                        this.AddControl(childControlDefinition1);
+                        uDPI.Common.ControlDefinition nestedDefinition = (uDPI.Common.ControlDefinition)nestedChild;
+                        this.AddControl(nestedDefinition);
                     }
                 }
             }
@@ -280,9 +280,9 @@ namespace DeviceSDD58Series.Controls
         {
             this.Dispose(true);
         }
-        public virtual void Dispose(bool disposable)
+        public virtual void Dispose(bool disposing)
         {
-            if (disposable)
+            if (disposing)
             {
                 if (this.Children != null)
                 {
@@ -300,10 +300,10 @@ namespace DeviceSDD58Series.Controls
                             }
                             else if (element is System.Windows.Controls.ScrollViewer)
                             {
-                                System.Windows.Controls.ScrollViewer findElement = element as System.Windows.Controls.ScrollViewer;
-                                if (findElement != null)
+                                System.Windows.Controls.ScrollViewer scrollWrapper = element as System.Windows.Controls.ScrollViewer;
+                                if (scrollWrapper != null)
                                 {
-                                    childControl = findElement.Content as uDPI.UI.IControl;
+                                    childControl = scrollWrapper.Content as uDPI.UI.IControl;
                                 }
                             }
 

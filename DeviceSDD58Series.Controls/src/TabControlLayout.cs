@@ -200,16 +200,16 @@ namespace DeviceSDD58Series.Controls
         {
              this.Dispose(true);
         }
-        public virtual void Dispose(bool disposable)
+        public virtual void Dispose(bool disposing)
         {
             // The tabs are WPF elements, so from another thread the whole disposal runs on the UI
             // thread, with a blocking Invoke.
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke(new System.Action(() => this.Dispose(disposable)));
+                this.Dispatcher.Invoke(new System.Action(() => this.Dispose(disposing)));
                 return;
             }
-            if (disposable)
+            if (disposing)
             {
                 if (this.Items != null)
                 {

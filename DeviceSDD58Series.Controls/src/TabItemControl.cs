@@ -222,9 +222,9 @@ namespace DeviceSDD58Series.Controls
             this.Dispose(true);
 
         }
-        public virtual void Dispose(bool disposable)
+        public virtual void Dispose(bool disposing)
         {
-            if (disposable)
+            if (disposing)
             {
                 // Header and Content are disposed only when they implement IControl; neither is
                 // cleared from the tab.

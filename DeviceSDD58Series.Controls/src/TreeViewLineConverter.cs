@@ -10,11 +10,11 @@ namespace DeviceSDD58Series.Controls
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var item = (TreeViewItem)value;
-            var ic = ItemsControl.ItemsControlFromItemContainer(item);
+            var itemsControl = ItemsControl.ItemsControlFromItemContainer(item);
             // Returns true only for the last item among its siblings. For example, with 3 items
             // the one at index 2 gives true. This throws if the value is not a TreeViewItem inside
             // an ItemsControl.
-            return ic.ItemContainerGenerator.IndexFromContainer(item) == ic.Items.Count - 1;
+            return itemsControl.ItemContainerGenerator.IndexFromContainer(item) == itemsControl.Items.Count - 1;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

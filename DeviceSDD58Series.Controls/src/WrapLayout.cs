@@ -176,8 +176,8 @@ namespace DeviceSDD58Series.Controls
             // Margin text is "left,top,right,bottom", for example "5,0,5,10" gives
             // Thickness(5,0,5,10). Empty entries are dropped, so "5,,0,5,10" still parses as four
             // values. Entries past the fourth are ignored.
-            string[] definitions = ctrlDefinition.Margin.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-            if (definitions.Count() < 4)
+            string[] marginText = ctrlDefinition.Margin.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            if (marginText.Count() < 4)
             {
                 Logger.Debug("WrapLayout::SetMargin: Failed to set Margin. Margin definition is invalid");
                 return;
@@ -186,30 +186,30 @@ namespace DeviceSDD58Series.Controls
             double margin_left;
             // Parsing uses the current culture, so a decimal like "2.5" depends on the machine's
             // number format. Any bad entry leaves the whole margin unchanged.
-            if (!double.TryParse(definitions[0], out margin_left))
+            if (!double.TryParse(marginText[0], out margin_left))
             {
-                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Left margin data {0} is invalid", definitions[0]));
+                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Left margin data {0} is invalid", marginText[0]));
                 return;
             }
 
             double margin_top;
-            if (!double.TryParse(definitions[1], out margin_top))
+            if (!double.TryParse(marginText[1], out margin_top))
             {
-                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Top margin data {0} is invalid", definitions[1]));
+                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Top margin data {0} is invalid", marginText[1]));
                 return;
             }
 
             double margin_right;
-            if (!double.TryParse(definitions[2], out margin_right))
+            if (!double.TryParse(marginText[2], out margin_right))
             {
-                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Right margin data {0} is invalid", definitions[2]));
+                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Right margin data {0} is invalid", marginText[2]));
                 return;
             }
 
             double margin_bottom;
-            if (!double.TryParse(definitions[3], out margin_bottom))
+            if (!double.TryParse(marginText[3], out margin_bottom))
             {
-                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", definitions[3]));
+                Logger.Debug(string.Format("WrapLayout::SetMargin: Failed to set Margin. Bottom margin data {0} is invalid", marginText[3]));
                 return;
             }
 
@@ -240,7 +240,7 @@ namespace DeviceSDD58Series.Controls
             {
                 // A null entry stops the loop, so children after it are not built but the ones
                 // already added stay in place.
-                ControlDefinition control = (ControlDefinition)childDefinition;
+                ControlDefinition control = childDefinition;
                 if (control == null)
                 {
                     Logger.Error(string.Format("WrapLayout::BuildLayout: Failed to build Wrap Layout. Children control definition is null"));
@@ -261,9 +261,9 @@ namespace DeviceSDD58Series.Controls
                         Height = waveOptionset.Height;
                     }
 
-                    foreach (ControlDefinition childControl in control.Children)
+                    foreach (ControlDefinition nestedDefinition in control.Children)
                     {
-                        AddControl(childControl);
+                        AddControl(nestedDefinition);
                     }
                 }
                 
@@ -298,9 +298,9 @@ namespace DeviceSDD58Series.Controls
             Dispose(true);
         }
 
-        public virtual void Dispose(bool disposable)
+        public virtual void Dispose(bool disposing)
         {
-            if (disposable)
+            if (disposing)
             {
                 if (Children != null)
                 {
@@ -328,10 +328,8 @@ namespace DeviceSDD58Series.Controls
                             }
                         }
 
-                        // This assumes every IControl also implements IDisposable. The cast throws
-                        // for one that does not.
                         if (control != null)
-                            ((IDisposable)control).Dispose();
+                            control.Dispose();
                     }
 
                     // Children are cleared only after every child is disposed, so the loop never
